@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Serilog;
+
+using Renravio.Core.Sub.Models;
+using Renravio.Core.Sub.Helpers;
+using Renravio.Core.Sub.Services.Helpers;
+using Renravio.Core.Sub.Models.Zones;
+using TcpControl;
+using Renravio.Core.Sub.Models.Requests.AudioControls;
+using RenravioInterfaces;
+using Nova.Services.MessageQueueHelpers;
+using Renravio.Core.Sub.Interfaces;
+
+namespace Renravio.Core.Sub.Services {
+    public class RoomCombineService : Interfaces.IRoomCombineService {
+        private readonly ILogger _logger = Log.ForContext<RoomCombineService>();
+
+        #region Public Methods
+
+        /// <summary>
+        /// Reads the open or closed state and the zone config of every wall in the combine and
+        /// returns both.
+        /// </summary>
+        public async Task<ServiceResult<object>> SyncStatus(RoomCombineId combineid) {
+            try {
+                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                var wallStatus = new Dictionary<int, bool>();
+                var wwallConfig = new Dictionary<int, string>();
+
+                // Walls are numbered from 1 to MaxWalls inclusive; with MaxWalls of 0 or less the
+                // loop never runs and both dictionaries stay empty. Each wall is read one at a
+                // time, status before config.
+                for (int i = 1; i <= cbn.MaxWalls; i++) {
+                    wallStatus.Add(i, await cbn.GetWallStatus(i));
+                    wwallConfig.Add(i, await cbn.GetWallConfigStatus(i));
+                }
+
+                // The two dictionaries go out as separate anonymous objects in one list, so the
+                // payload is an array holding a "walls" entry and a "wwallConfig" entry rather
+                // than one object with both keys.
+                var data = new List<object> { new { walls = wallStatus }, new { wwallConfig = wwallConfig } };
+                return ServiceResult<object>.Success(data: data);
+            } catch (Exception e) {
+                // Any failure, including a combine ID that GetRoomCombine cannot resolve, ends up
+                // here. The log gets the full exception, and the caller only gets the front-end
+                // message.
+                var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(SyncStatus), e: e, path: "", request: "", ipAddress: "", headers: "", id: "",combineid: combineid);
+                _logger.Error(e, errorMessage.LogMessage);
+                return ServiceResult<object>.Failure(message: errorMessage.FrontEndResponse);
+            }
+        }
+
+        /// <summary>
+        /// Applies a config string to each wall listed in the map, keyed by wall number. An empty
+        /// map sets nothing and still returns success.
+        /// </summary>
+        public async Task<ServiceResult> SetAllWallConfig(RoomCombineId combineid, Dictionary<int, string> config) {
+            try {
+                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                // Walls are set in the dictionary's enumeration order and each call is awaited
+                // before the next. If one throws, walls already set keep their new config, the
+                // rest are left as they were, and a failure is returned.
+                foreach (var wallconfig in config) {
+                    await cbn.SetWallConfig(wall: wallconfig.Key, config: wallconfig.Value);
+                }
+                // The task from GetStatus is discarded and not awaited, so the response does not
+                // wait for it, and any exception it raises is not caught by the catch block below.
+                _ = cbn.GetStatus();
+                return ServiceResult.Success();
+            } catch (Exception e) {
+                var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(SetAllWallConfig), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
+                _logger.Error(e, errorMessage.LogMessage);
+                return ServiceResult.Failure(message: errorMessage.FrontEndResponse);
+            }
+        }
+
+        public async Task<ServiceResult<object>> GetWallConfig(RoomCombineId combineid, int wall) {
+            try {
+                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                string wallstatus = await cbn.GetWallConfigStatus(wall);
+                var data = new List<object> { new { wwallConfig = wallstatus } };
+                return ServiceResult<object>.Success(data: data);
+            } catch (Exception e) {
+                var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(GetWallConfig), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
+                _logger.Error(e, errorMessage.LogMessage);
+                return ServiceResult<object>.Failure(message: errorMessage.FrontEndResponse);
+            }
+        }
+
+        public async Task<ServiceResult<object>> GetWallStatus(RoomCombineId combineid, int wall) {
+            try {
+                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                bool wallstatus = await cbn.GetWallStatus(wall);
+                var data = new List<object> { new { walls = wallstatus } };
+                return ServiceResult<object>.Success(data: data);
+            } catch (Exception e) {
+                var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(GetWallStatus), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
+                _logger.Error(e, errorMessage.LogMessage);
+                return ServiceResult<object>.Failure(message: errorMessage.FrontEndResponse);
+            }
+        }
+
+        /// <summary>
+        /// Opens or closes one wall, then reads its state back so the caller sees the value the
+        /// combine reports.
+        /// </summary>
+        public async Task<ServiceResult<object>> SetWall(RoomCombineId combineid, int wall, bool state) {
+            try {
+                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                await cbn.SetWall(wall: wall, state: state);
+                // GetStatus is started without being awaited; the returned value comes from
+                // GetWallStatus below, not from this call.
+                _ = cbn.GetStatus();
+                bool wallStatus = await cbn.GetWallStatus(wall: wall);
+                // Unlike GetWallStatus, this result is a single anonymous object, not wrapped in a
+                // list.
+                var data = new { walls = wallStatus };
+                return ServiceResult<object>.Success(data: data);
+            } catch (Exception e) {
+                var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(SetWall), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
+                _logger.Error(e, errorMessage.LogMessage);
+                return ServiceResult<object>.Failure(message: errorMessage.FrontEndResponse);
+            }
+        }
+
+        public async Task<ServiceResult<object>> SetWallConfig(RoomCombineId combineid, int wall, string config) {
+            try {
+                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                await cbn.SetWallConfig(wall: wall, config: config);
+                _ = cbn.GetStatus();
+                string wallConfigStatus = await cbn.GetWallConfigStatus(wall: wall);
+                // The read-back config string goes out under the key "walls", not "wwallConfig",
+                // and is not wrapped in a list.
+                var data = new { walls = wallConfigStatus };
+                return ServiceResult<object>.Success(data: data);
+            } catch (Exception e) {
+                var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(SetWallConfig), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
+                _logger.Error(e, errorMessage.LogMessage);
+                return ServiceResult<object>.Failure(message: errorMessage.FrontEndResponse);
+            }
+        }
+
+        public async Task<ServiceResult<object>> ClearWallConfig(RoomCombineId combineid, int wall) {
+            try {
+                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                // Clearing a wall means writing an empty config string; unlike SetWallConfig, no
+                // GetStatus call follows.
+                await cbn.SetWallConfig(wall: wall, config: string.Empty);
+                string wallConfigStatus = await cbn.GetWallConfigStatus(wall: wall);
+                var data = new { walls = wallConfigStatus };
+                return ServiceResult<object>.Success(data: data);
+            } catch (Exception e) {
+                var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(ClearWallConfig), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
+                _logger.Error(e, errorMessage.LogMessage);
+                return ServiceResult<object>.Failure(message: errorMessage.FrontEndResponse);
+            }
+        }
+
+        /// <summary>
+        /// Clears the config on every wall from 1 to MaxWalls and returns what each wall reports
+        /// afterwards.
+        /// </summary>
+        public async Task<ServiceResult<object>> ClearAllWallConfig(RoomCombineId combineid) {
+            try {
+                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+
+                var wwallConfig = new Dictionary<int, string>();
+
+                // Each wall is cleared and then read back before moving on to the next. A failure
+                // partway leaves the earlier walls cleared and returns only the error, not the
+                // partial dictionary.
+                for (int i = 1; i <= cbn.MaxWalls; i++) {
+                    await cbn.SetWallConfig(i, string.Empty);
+                    wwallConfig.Add(i, await cbn.GetWallConfigStatus(i));
+                }
+                var data = new { wwallConfig = wwallConfig };
+                return ServiceResult<object>.Success(data: data);
+            } catch (Exception e) {
+                var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(ClearAllWallConfig), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
+                _logger.Error(e, errorMessage.LogMessage);
+                return ServiceResult<object>.Failure(message: errorMessage.FrontEndResponse);
+            }
+        }
+        #endregion
+    }
+}

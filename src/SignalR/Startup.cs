@@ -1,0 +1,39 @@
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+
+namespace Renravio.Core.Sub.SignalR;
+
+public class Startup
+{
+    public Startup(IConfiguration configuration)
+    {
+        Configuration = configuration;
+    }
+
+    public IConfiguration Configuration { get; }
+
+    // This method gets called by the runtime. Use this method to add services to the container.
+    public void ConfigureServices(IServiceCollection services)
+    {
+        services.AddLogging(config =>
+        {
+            config.ClearProviders();
+            config.AddFilter("Default", LogLevel.Warning);
+            config.AddFilter("Microsoft", LogLevel.Warning);
+            config.AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Warning);
+            config.AddDebug();
+        });
+
+        services.AddCors(options => options.AddPolicy("CorsPolicy", builder =>
+        {
+            builder.AllowAnyHeader()
+                .AllowAnyMethod()
+                .SetIsOriginAllowed(host => true) // This is key for allowing any origin with credentials
+                .AllowCredentials();
+        }));
+
+        services.AddMvc();
+        services.AddSignalR();
+    }
+}
