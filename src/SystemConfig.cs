@@ -1,6 +1,15 @@
 using System;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Newtonsoft.Json;
 using Renravio.Core.Sub.Helpers;
+using Renravio.Core.Sub.Interfaces;
+using Renravio.Core.Sub.Program;
 using RenravioInterfaces;
+using Serilog;
+using ILogger = Serilog.ILogger;
 
 namespace Renravio.Core.Sub;
 
@@ -12,6 +21,9 @@ public class SystemConfig : ISystemConfig
     {
         try
         {
+            Log.Logger = new LoggerConfiguration().MinimumLevel.Information().Enrich.FromLogContext()
+                .WriteTo.Console(outputTemplate: "[{Timestamp:HH:mm:ss} {Level:u3}] {SourceContext} {Message:lj} {Properties}{NewLine}{Exception}")
+                .CreateLogger();
             RenravioCoreMetrics.InitializeMetrics();
 
             _log = Serilog.Log.ForContext<SystemConfig>();
@@ -20,15 +32,40 @@ public class SystemConfig : ISystemConfig
             SystemEvents.SystemStoping += SystemEventsOnSystemStoping;
 
             ApplicationSlot = (uint)SystemInformation.ApplicationNumber;
+
+            // Settings come from appsettings.json beside the program, the environment and the command line.
+            _host = Host.CreateDefaultBuilder(Environment.GetCommandLineArgs().Skip(1).ToArray())
+                .UseContentRoot(AppContext.BaseDirectory)
+                .ConfigureWebHostDefaults(web =>
+                {
+                    web.UseStartup<SignalR.Startup>();
+                    if (string.IsNullOrEmpty(web.GetSetting(WebHostDefaults.ServerUrlsKey)))
+                        web.UseUrls("http://127.0.0.1:5000");
+                })
+                .Build();
+            var settings = _host.Services.GetRequiredService<IConfiguration>();
+            var siteConfigPath = Path.Combine(AppContext.BaseDirectory, settings["SiteConfig"] ?? "config/site.json");
+            _log.Information("Loading site configuration {Path}", siteConfigPath);
+            var siteConfig = JsonConvert.DeserializeObject<ConfigFile.VirtualRgpConfigModel>(File.ReadAllText(siteConfigPath));
+
+            ProgramHelpers.Program = new SystemProgram(_host.Services.GetRequiredService<ISystemInitializationService>());
+            ProgramHelpers.Program.Build(siteConfig);
+
+            _host.StartAsync().GetAwaiter().GetResult();
+            _log.Information("Listening on {Urls}", settings["urls"]);
         }
         catch (Exception e)
         {
-            _log.Error(e.InnerException, "Unable to boot System");
+            _log.Error(e, "Unable to boot System");
         }
     }
 
+    private readonly IHost _host;
+
     private void SystemEventsOnSystemStoping(object? sender, EventArgs e)
     {
+        _host?.StopAsync().GetAwaiter().GetResult();
+        Log.CloseAndFlush();
     }
 
     #region Config Components

@@ -52,4 +52,16 @@ namespace Renravio.Core.Sub.ConfigFile
         public string Text2 { get; set; }
         public string Text3 { get; set; }
     }
+    /// <summary>
+    /// Layout settings named by ControlsOption; the config carries them but nothing reads a member.
+    /// </summary>
+    public class DPadButtons
+    {
+    }
+    public class ControlButtonSettings
+    {
+    }
+    public class DPadButtonSettings
+    {
+    }
 }

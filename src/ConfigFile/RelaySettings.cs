@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Nova.Utilities;
 
 namespace Renravio.Core.Sub.ConfigFile;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Nova.Utilities;
 
 namespace Renravio.Core.Sub.ConfigFile;
 

@@ -1,5 +1,3 @@
-using RenravioInterfaces.Shades;
-using RenravioHelpers.Helpers;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 

@@ -18,4 +18,11 @@ namespace Renravio.Core.Sub.ConfigFile
         public string MultiCastAddress { get; set; }
         public string IpAddress { get; set; }
     }
+
+    /// <summary>
+    /// One entry of SourceMainConfig.Sources; nothing reads a member.
+    /// </summary>
+    public class SourceConfig
+    {
+    }
 }

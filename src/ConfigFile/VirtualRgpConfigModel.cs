@@ -5,6 +5,14 @@ using Newtonsoft.Json;
 
 namespace Renravio.Core.Sub.ConfigFile;
 
+/// <summary>
+/// The site configuration: the root of the JSON file the program is built from.
+/// </summary>
+public class VirtualRgpConfigModel
+{
+    public List<ClimateConfig> ClimateZones { get; set; } = new();
+}
+
 public class ZoneConfig
 {
     [JsonProperty("AudioControls")]

@@ -1,4 +1,3 @@
-using Innovative.Geometry;
 using Innovative.SolarCalculator;
 using Serilog;
 

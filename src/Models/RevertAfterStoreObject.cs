@@ -6,16 +6,12 @@ namespace Renravio.Core.Sub.Models
     using System.Numerics;
     using RenravioInterfaces;
     using Renravio.Core.Sub.Services;
-    using RenravioInterfaces.Light;
-    using RenravioInterfaces.Shades;
     using System.Runtime.ConstrainedExecution;
     using System.Collections.Concurrent;
     using Microsoft.AspNetCore.Connections;
     using Microsoft.AspNetCore.Routing.Constraints;
     using RenravioInterfaces.Scheduler;
     using Innovative.SolarCalculator;
-    using Innovative.Geometry.Angle;
-    using RenravioInterfaces.Corona;
 
     using System.Text.Json.Serialization;
 

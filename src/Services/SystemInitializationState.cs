@@ -1,4 +1,3 @@
-using Renravio.Core.Sub.Features;
 using Renravio.Core.Sub.Interfaces;
 using Renravio.Core.Sub.Helpers;
 using System.Collections.Generic; // Make sure this is added for Dictionary

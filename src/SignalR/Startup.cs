@@ -1,6 +1,12 @@
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using Prometheus;
+using Renravio.Core.Sub.Interfaces;
+using Renravio.Core.Sub.Services;
+using Renravio.Core.Sub.SignalR.Logging;
 
 namespace Renravio.Core.Sub.SignalR;
 
@@ -34,6 +40,21 @@ public class Startup
         }));
 
         services.AddMvc();
-        services.AddSignalR();
+        services.AddSignalR(o => o.AddFilter<ClientMetadataHubFilter>());
+
+        services.AddSingleton<ISystemInitializationState, SystemInitializationState>();
+        services.AddSingleton<ISystemInitializationService, SystemInitializationService>();
+    }
+
+    // Each hub is served at "/" + its class name; the metrics at /metrics.
+    public void Configure(IApplicationBuilder app)
+    {
+        app.UseRouting();
+        app.UseCors("CorsPolicy");
+        app.UseEndpoints(endpoints =>
+        {
+            endpoints.MapHub<Version>("/" + nameof(Version));
+            endpoints.MapMetrics();
+        });
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
-using RenravioHelpers;
 
 namespace Renravio.Core.Sub.Models.Devices;
 

@@ -1,4 +1,3 @@
-using Nova.Services.MessageQueueHelpers;
 
 namespace Renravio.Core.Sub.Models.Doorbell;
 

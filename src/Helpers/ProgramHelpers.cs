@@ -1,0 +1,113 @@
+using Microsoft.AspNetCore.SignalR;
+using Renravio.Core.Sub.Models;
+using Renravio.Core.Sub.Program;
+using Renravio.Core.Sub.SignalR;
+using ILogger = Serilog.ILogger;
+
+namespace Renravio.Core.Sub.Helpers;
+
+/// <summary>
+/// The running program, the error-message factory every service uses, and the start-up state that
+/// SystemInitializationState reads and writes.
+/// </summary>
+public static class ProgramHelpers
+{
+    public static SystemProgram Program { get; set; }
+
+    /// <summary>
+    /// Builds the log text and the front-end reply for a failure. Every id that is not empty is
+    /// named in both.
+    /// </summary>
+    public static ErrorMessageContainer CreateErrorMessage(ErrorMessageType type, string s, Exception e,
+        string path = "", string request = "", string ipAddress = "", string headers = "", string id = "",
+        string mixer = "", string sourceId = "", string groupId = "", string wallid = "", string zoneid = "",
+        string loadid = "", string presetId = "", string relayid = "", string updateID = "",
+        string fireFeatureId = "", string combineid = "")
+    {
+        var ids = new (string Name, string Value)[]
+        {
+            (nameof(path), path), (nameof(request), request), (nameof(ipAddress), ipAddress),
+            (nameof(headers), headers), (nameof(id), id), (nameof(mixer), mixer), (nameof(sourceId), sourceId),
+            (nameof(groupId), groupId), (nameof(wallid), wallid), (nameof(zoneid), zoneid),
+            (nameof(loadid), loadid), (nameof(presetId), presetId), (nameof(relayid), relayid),
+            (nameof(updateID), updateID), (nameof(fireFeatureId), fireFeatureId), (nameof(combineid), combineid)
+        }.Where(x => !string.IsNullOrEmpty(x.Value)).Select(x => $"{x.Name}: {x.Value}").ToList();
+
+        var text = $"{type} error in {s}: {e?.Message}";
+        if (ids.Count > 0)
+            text += $" ({string.Join(", ", ids)})";
+
+        return new ErrorMessageContainer
+        {
+            LogMessage = text,
+            FrontEndResponse = new CwsResponse { Status = "Error", Message = new List<object> { text } }
+        };
+    }
+
+    public static ErrorMessageContainer CreateErrorMessage(ErrorMessageType type, Exception e, string zoneId = "",
+        string loadId = "", string presetId = "")
+    {
+        return CreateErrorMessage(type, type.ToString(), e, zoneid: zoneId, loadid: loadId, presetId: presetId);
+    }
+
+    /// <summary>
+    /// Names the calling client for the log: its reported metadata where it sent any, else its
+    /// connection id.
+    /// </summary>
+    public static object LookupClient(HubCallerContext context, ILogger log)
+    {
+        if (context.Items.TryGetValue(HubWithMetrics.MetadataKey, out var raw) && raw is Dictionary<string, string> meta)
+            return meta;
+        log.Debug("No client metadata for connection {ConnectionId}", context.ConnectionId);
+        return context.ConnectionId;
+    }
+
+    #region Initialization state
+
+    public static bool AudioDriverCompleted { get; set; }
+    public static string AudioDriverFailureReason { get; set; }
+    public static bool AudioZonesCompleted { get; set; }
+    public static Dictionary<string, string> AudioZonesFailureReasons { get; } = new();
+    public static bool SourceBuildCompleted { get; set; }
+    public static Dictionary<string, string> SourceBuildFailureReasons { get; } = new();
+    public static bool DoorbellBuildCompleted { get; set; }
+    public static Dictionary<string, string> DoorbellBuildFailureReasons { get; } = new();
+    public static bool VideoZonesCompleted { get; set; }
+    public static Dictionary<string, string> VideoZonesFailureReasons { get; } = new();
+    public static bool RelayCompleted { get; set; }
+    public static Dictionary<string, string> RelayFailureReasons { get; } = new();
+    public static bool SensorCompleted { get; set; }
+    public static Dictionary<string, string> SensorFailurReasons { get; } = new();
+    public static bool MixerMapCompleted { get; set; }
+    public static Dictionary<string, string> MixerMapsFailureReasons { get; } = new();
+    public static bool VideoWallsCompleted { get; set; }
+    public static Dictionary<string, string> VideoWallFailureReasons { get; } = new();
+    public static bool MicrophonesCompleted { get; set; }
+    public static Dictionary<string, string> MicrophonesFailureReasons { get; } = new();
+    public static bool GroupsCompleted { get; set; }
+    public static Dictionary<string, string> GroupsFailureReasons { get; } = new();
+    public static bool RemotesCompleted { get; set; }
+    public static Dictionary<string, string> RemotesFailureReasons { get; } = new();
+    public static bool ClimateZonesCompleted { get; set; }
+    public static Dictionary<string, string> ClimateZonesFailureReasons { get; } = new();
+    public static bool SecuritySystemsCompleted { get; set; }
+    public static Dictionary<string, string> SecuritySystemsFailureReasons { get; } = new();
+    public static bool LightsZonesCompleted { get; set; }
+    public static Dictionary<string, string> LightsZonesFailureReasons { get; } = new();
+    public static Dictionary<string, string> LightsLoadsFailureReasons { get; } = new();
+    public static bool ShadesZonesCompleted { get; set; }
+    public static Dictionary<string, string> ShadesZonesFailureReasons { get; } = new();
+    public static Dictionary<string, string> ShadesLoadsFailureReasons { get; } = new();
+    public static bool DevicesCompleted { get; set; }
+    public static Dictionary<string, string> DevicesFailureReasons { get; } = new();
+    public static bool FireFeaturesCompleted { get; set; }
+    public static Dictionary<string, string> FireFeaturesFailureReasons { get; } = new();
+    public static bool WaterFeaturesCompleted { get; set; }
+    public static Dictionary<string, string> WaterFeaturesFailureReasons { get; } = new();
+    public static bool EntrySystemsCompleted { get; set; }
+    public static Dictionary<string, string> EntrySystemsFailureReasons { get; } = new();
+    public static bool AirFlowSystemsCompleted { get; set; }
+    public static Dictionary<string, string> AirFlowSystemsFailureReasons { get; } = new();
+
+    #endregion
+}

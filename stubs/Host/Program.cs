@@ -1,0 +1,28 @@
+// Stand-in for the controller: it loads the plug-in by constructing SystemConfig, keeps it
+// running, and tells it the system is stopping on Ctrl+C.
+using Renravio.Core.Sub;
+using RenravioInterfaces;
+
+var events = new HostEvents();
+var config = new SystemConfig(events, new HostInformation());
+var stop = new ManualResetEventSlim();
+Console.CancelKeyPress += (_, e) =>
+{
+    e.Cancel = true;
+    stop.Set();
+};
+AppDomain.CurrentDomain.ProcessExit += (_, _) => stop.Set();
+stop.Wait();
+events.Stop();
+
+internal class HostEvents : ISystemEvents
+{
+    public event EventHandler SystemStoping;
+
+    public void Stop() => SystemStoping?.Invoke(this, EventArgs.Empty);
+}
+
+internal class HostInformation : ISystemInformation
+{
+    public int ApplicationNumber => 1;
+}
