@@ -1,5 +1,7 @@
 using System;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -52,7 +54,7 @@ public class SystemConfig : ISystemConfig
             ProgramHelpers.Program.Build(siteConfig);
 
             _host.StartAsync().GetAwaiter().GetResult();
-            _log.Information("Listening on {Urls}", settings["urls"]);
+            _log.Information("Listening on {Urls}", _host.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()?.Addresses);
         }
         catch (Exception e)
         {
