@@ -11,6 +11,11 @@ namespace Renravio.Core.Sub.ConfigFile;
 public class VirtualRgpConfigModel
 {
     public List<ClimateConfig> ClimateZones { get; set; } = new();
+    public List<FireFeature> FireFeatures { get; set; } = new();
+    public List<WaterFeature> WaterFeatures { get; set; } = new();
+    public List<AirFlowSystem> AirFlowSystems { get; set; } = new();
+    public List<EntrySystem> EntrySystems { get; set; } = new();
+    public List<Doorbell> Doorbells { get; set; } = new();
 }
 
 public class ZoneConfig

@@ -1,4 +1,5 @@
 using Renravio.Core.Sub.ConfigFile;
+using RenravioInterfaces.Climate;
 using Serilog;
 
 namespace Renravio.Core.Sub.Program
@@ -10,6 +11,14 @@ namespace Renravio.Core.Sub.Program
         public string Type { get; set; }
         public long ControllerNumber { get; set; }
         public Dictionary<string, string> Metadata { get; set; }
+        /// <summary>
+        /// The thermostat's mode and setpoints as last set; no command leaves for the hardware.
+        /// </summary>
+        public int Mode { get; set; }
+        public int CoolSetPoint { get; set; }
+        public int HeatSetPoint { get; set; }
+        public int AutoSetPoint { get; set; }
+        private readonly object _sync = new();
 
         public ClimateZoneInfo(ClimateConfig config)
         {
@@ -20,6 +29,22 @@ namespace Renravio.Core.Sub.Program
             Type = config.Type.ToLower();
             ControllerNumber = config.ControllerNumber;
             Metadata = config.Metadata;
+        }
+
+        /// <summary>
+        /// Applies the fields the update sets; a null field keeps its value.
+        /// </summary>
+        public Task Update(ClimateZoneDto data)
+        {
+            lock (_sync)
+            {
+                Mode = data.Mode ?? Mode;
+                CoolSetPoint = data.CoolSetPoint ?? CoolSetPoint;
+                HeatSetPoint = data.HeatSetPoint ?? HeatSetPoint;
+                AutoSetPoint = data.AutoSetPoint ?? AutoSetPoint;
+            }
+            Log.ForContext<ClimateZoneInfo>().Information("Climate zone {Id} updated with {@Data}", Id, data);
+            return Task.CompletedTask;
         }
     }
 }

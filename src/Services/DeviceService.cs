@@ -1,5 +1,4 @@
 using Renravio.Core.Sub.Helpers;
-using static Renravio.Core.Sub.Helpers.ProgramHelpers;
 using Renravio.Core.Sub.Interfaces;
 using Renravio.Core.Sub.Models;
 using Renravio.Core.Sub.Models.Devices;
@@ -8,6 +7,7 @@ using RenravioInterfaces.Devices;
 using Serilog;
 
 namespace Renravio.Core.Sub.Services;
+using static Renravio.Core.Sub.Helpers.ProgramHelpers;
 
 public class DeviceService : IDeviceService
 {

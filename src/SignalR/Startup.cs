@@ -6,6 +6,8 @@ using Microsoft.Extensions.Logging;
 using Prometheus;
 using Renravio.Core.Sub.Interfaces;
 using Renravio.Core.Sub.Services;
+using Renravio.Core.Sub.SignalR.Climate;
+using Renravio.Core.Sub.SignalR.Device;
 using Renravio.Core.Sub.SignalR.Logging;
 
 namespace Renravio.Core.Sub.SignalR;
@@ -44,6 +46,8 @@ public class Startup
 
         services.AddSingleton<ISystemInitializationState, SystemInitializationState>();
         services.AddSingleton<ISystemInitializationService, SystemInitializationService>();
+        services.AddSingleton<IClimateService, ClimateService>();
+        services.AddSingleton<IDeviceService, DeviceService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -54,6 +58,8 @@ public class Startup
         app.UseEndpoints(endpoints =>
         {
             endpoints.MapHub<Version>("/" + nameof(Version));
+            endpoints.MapHub<ClimateControl>("/" + nameof(ClimateControl));
+            endpoints.MapHub<DeviceControl>("/" + nameof(DeviceControl));
             endpoints.MapMetrics();
         });
     }

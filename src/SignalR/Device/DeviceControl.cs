@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.SignalR;
 using System.Threading.Tasks;
 using Serilog;
 using RenravioInterfaces;
-using RenravioInterfaces.Communication;
 using RenravioInterfaces.Devices;
 using System;
 using System.Collections.Generic;
