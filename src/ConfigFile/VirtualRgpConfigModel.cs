@@ -11,6 +11,7 @@ namespace Renravio.Core.Sub.ConfigFile;
 public class VirtualRgpConfigModel
 {
     public List<ClimateConfig> ClimateZones { get; set; } = new();
+    public List<ZoneConfig> Zones { get; set; } = new();
 }
 
 public class ZoneConfig

@@ -47,8 +47,8 @@ public class ZoneAudioService : IZoneAudioService
             var volumeDb = await zone.GetVolumeDb();
             var responseData = new List<object> {
                 new { status },
-                new { volumePercent },
-                new { volumeDb }
+                new { VolumePercent = volumePercent },
+                new { VolumeDb = volumeDb }
             };
 
             // broadcastData is built from the same read-back values but is not returned or sent
@@ -85,8 +85,8 @@ public class ZoneAudioService : IZoneAudioService
             var volumeDb = await zone.GetVolumeDb();
             var data = new List<object> {
                 new { status },
-                new { volumePercent },
-                new { volumeDb }
+                new { VolumePercent = volumePercent },
+                new { VolumeDb = volumeDb }
 
             };
 
@@ -255,13 +255,11 @@ public class ZoneAudioService : IZoneAudioService
         }
         catch (Exception e)
         {
-            // This method uses ErrorMessageBuilder and passes the zone id positionally, while the
-            // other methods call ProgramHelpers.CreateErrorMessage with a named zoneid argument.
-            var errorMessage = ErrorMessageBuilder.CreateErrorMessage(
+            var errorMessage = ProgramHelpers.CreateErrorMessage(
                 ErrorMessageType.Audio,
                 nameof(GetVolume),
                 e,
-                zoneid
+                zoneid: zoneid
             );
             _logger.LogError(e, errorMessage.LogMessage);
             return ServiceResult<object>.Failure(errorMessage.FrontEndResponse);
@@ -305,7 +303,7 @@ public class ZoneAudioService : IZoneAudioService
             var zone = ProgramHelpers.Program.Zones[zoneid];
             var cmdStatus = await zone.SetMuteState(state);
             var muteState = await zone.GetMuteState();
-            var data = new { zoneid, cmdStatus, muteState};
+            var data = new { zoneid, cmdStatus, MuteState = muteState};
             return ServiceResult<object>.Success(data);
         }
         catch (Exception e)
@@ -476,7 +474,8 @@ public class ZoneAudioService : IZoneAudioService
             var cmdStatus = await zone.SetRoute(source.Id);
             var followerStatus = await zone.SetFollowers(source.Id);
             var route = await zone.GetARoute();
-            var data = new { zoneid, source, cmdStatus, followerStatus, route};
+            var data = new List<object> { new { zoneid, source, cmdStatus, followerStatus, route },
+                new { RouterOutput = zone.AudioRouter.Values.FirstOrDefault()?.Output.ToString(), RouteState = route, IsStereo = source.Stereo == true } };
             return ServiceResult<object>.Success(data);
         }
         catch (Exception e)
@@ -521,7 +520,8 @@ public class ZoneAudioService : IZoneAudioService
                 break;
             }
             var route = await zone.GetARoute();
-            var data = new { zoneid, first, cmdStatus, route};
+            var data = new List<object> { new { zoneid, first, cmdStatus, route },
+                new { RouterOutput = first?.Output.ToString(), RouteState = route, IsStereo = false } };
             return ServiceResult<object>.Success(data);
         }
         catch (Exception e)

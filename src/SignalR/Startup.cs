@@ -7,6 +7,7 @@ using Prometheus;
 using Renravio.Core.Sub.Interfaces;
 using Renravio.Core.Sub.Services;
 using Renravio.Core.Sub.SignalR.Logging;
+using Renravio.Core.Sub.SignalR.ZoneControl;
 
 namespace Renravio.Core.Sub.SignalR;
 
@@ -44,6 +45,7 @@ public class Startup
 
         services.AddSingleton<ISystemInitializationState, SystemInitializationState>();
         services.AddSingleton<ISystemInitializationService, SystemInitializationService>();
+        services.AddSingleton<IZoneAudioService, ZoneAudioService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -54,6 +56,8 @@ public class Startup
         app.UseEndpoints(endpoints =>
         {
             endpoints.MapHub<Version>("/" + nameof(Version));
+            endpoints.MapHub<ZoneAudio>("/" + nameof(ZoneAudio));
+            endpoints.MapHub<AudioShow>("/" + nameof(AudioShow));
             endpoints.MapMetrics();
         });
     }

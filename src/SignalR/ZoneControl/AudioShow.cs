@@ -131,7 +131,7 @@ public class AudioShow : HubWithMetrics
         {
             if (file.Contains('/'))
             {
-                allowedOptions.Add(new Models.ShowData.AllowedOption { Name = "FileName", Value = file.Split('/')[1] });
+                allowedOptions.Add(new Models.ShowData.AllowedOption { Name = "FileName", Value = file.Split('/')[^1] });
                 continue;
             }
 

@@ -2,12 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR;
-using RenravioHubs.ServiceProvider;
 using Renravio.Core.Sub.Interfaces;
 using Renravio.Core.Sub.Models;
 using RenravioInterfaces;
-using static Renravio.Core.Sub.Helpers.TcpHelpers;
-using static Renravio.Core.Sub.Models.Zones;
+using Renravio.Core.Sub.Models.Zones;
 
 using Renravio.Core.Sub.Helpers;
 using Serilog; // Ensure Serilog is included
@@ -250,7 +248,7 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
         public async Task<CwsResponse> SetAudioRoute(string zoneid, string sourceid)
         {
             var result = await ExecuteCommand(
-                service => service.SetAudioRoute((ZoneId)zoneid, (Sources.SourceId)sourceid),
+                service => service.SetAudioRoute((ZoneId)zoneid, (Models.Sources.SourceId)sourceid),
                 nameof(SetAudioRoute), ErrorMessageType.Audio, zoneid);
             // Only the second Message entry carries routing data, so a reply with fewer than two
             // entries is returned without any broadcast.
