@@ -216,7 +216,7 @@ public class ZoneAudioTests(ProgramFixture program)
     public async Task AFadeMovesTheVolumeToItsTargetAndIsListedWhileItRuns()
     {
         await using var hub = await program.Connect("ZoneAudio");
-        await ProgramHelpers.Program.HandleZoneVolumeFade("fade-test", new ActionsObject { Type = "AUDIO_LEVEL", Parameters = [FadeZone, "40", "1"] });
+        await ProgramHelpers.Program.HandleZoneVolumeFade("fade-test", new ActionsObject { Type = "AUDIO_LEVEL", Parameters = [FadeZone, "40", "2"] });
 
         Assert.True(At(await Call(hub, "GetAudioFadeStatus", FadeZone), 0).GetProperty("exists").GetBoolean());
         var fade = At(await Call(hub, "GetAudioFade", FadeZone), 0);
