@@ -16,6 +16,7 @@ public class VirtualRgpConfigModel
     public List<AirFlowSystem> AirFlowSystems { get; set; } = new();
     public List<EntrySystem> EntrySystems { get; set; } = new();
     public List<Doorbell> Doorbells { get; set; } = new();
+    public List<ZoneConfig> Zones { get; set; } = new();
 }
 
 public class ZoneConfig

@@ -9,6 +9,7 @@ using Renravio.Core.Sub.Services;
 using Renravio.Core.Sub.SignalR.Climate;
 using Renravio.Core.Sub.SignalR.Device;
 using Renravio.Core.Sub.SignalR.Logging;
+using Renravio.Core.Sub.SignalR.ZoneControl;
 
 namespace Renravio.Core.Sub.SignalR;
 
@@ -48,6 +49,7 @@ public class Startup
         services.AddSingleton<ISystemInitializationService, SystemInitializationService>();
         services.AddSingleton<IClimateService, ClimateService>();
         services.AddSingleton<IDeviceService, DeviceService>();
+        services.AddSingleton<IZoneAudioService, ZoneAudioService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -60,6 +62,8 @@ public class Startup
             endpoints.MapHub<Version>("/" + nameof(Version));
             endpoints.MapHub<ClimateControl>("/" + nameof(ClimateControl));
             endpoints.MapHub<DeviceControl>("/" + nameof(DeviceControl));
+            endpoints.MapHub<ZoneAudio>("/" + nameof(ZoneAudio));
+            endpoints.MapHub<AudioShow>("/" + nameof(AudioShow));
             endpoints.MapMetrics();
         });
     }
