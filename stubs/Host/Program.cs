@@ -1,5 +1,5 @@
 // Stand-in for the controller: it loads the plug-in by constructing SystemConfig, keeps it
-// running, and tells it the system is stopping on Ctrl+C.
+// running, and tells it the system is stopping on Ctrl+C or SIGTERM.
 using Renravio.Core.Sub;
 using RenravioInterfaces;
 
@@ -11,7 +11,12 @@ Console.CancelKeyPress += (_, e) =>
     e.Cancel = true;
     stop.Set();
 };
-AppDomain.CurrentDomain.ProcessExit += (_, _) => stop.Set();
+using var terminate = System.Runtime.InteropServices.PosixSignalRegistration.Create(
+    System.Runtime.InteropServices.PosixSignal.SIGTERM, c =>
+    {
+        c.Cancel = true;
+        stop.Set();
+    });
 stop.Wait();
 events.Stop();
 
