@@ -1,5 +1,4 @@
 using RenravioInterfaces;
-using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -22,126 +21,51 @@ namespace Renravio.Core.Sub.ConfigFile
         public Dictionary<string, string> Metadata { get; set; } = new Dictionary<string, string>();
 
 
-        /// <summary>
-        /// No command leaves for the hardware: the feature keeps its level (0 = off), the level On
-        /// turns it to, the saved auto-off delay and the running countdown, one tick a minute.
-        /// </summary>
-        private readonly ILogger _log = Log.ForContext<AirFlowSystem>();
-        private readonly object _sync = new();
-        private int _state;
-        private int _level = 1;
-        private int _delayTotalMinutes;
-        private int _delayRemainingMinutes;
-        private ITimer _countdown;
-        private int _countdownRun;
-        internal TimeProvider Clock { get; set; } = TimeProvider.System;
+        private readonly TimedFeature _feature;
+        internal TimeProvider Clock { get => _feature.Clock; set => _feature.Clock = value; }
+
+        public AirFlowSystem()
+        {
+            _feature = new TimedFeature(typeof(AirFlowSystem), () => Name, v => StateChanged?.Invoke(this, v),
+                v => DelayTimeMinutesChanged?.Invoke(this, v), v => DelayTimeTotalMinutesChanged?.Invoke(this, v));
+        }
 
         public Task<bool> On()
         {
-            lock (_sync) Run(_level, _delayTotalMinutes);
-            return Task.FromResult(true);
+            return _feature.On();
         }
         public Task<bool> Off()
         {
-            lock (_sync) Run(0, 0);
-            return Task.FromResult(true);
+            return _feature.Off();
         }
         public Task<int> GetState()
         {
-            return Task.FromResult(_state);
+            return _feature.GetState();
         }
         public Task<int> UpdateState(int state)
         {
-            lock (_sync)
-            {
-                if (state > 0)
-                    _level = state;
-                if (state <= 0 || _state == 0)
-                    Run(state, _delayTotalMinutes);
-                else
-                    SetState(state);
-                return Task.FromResult(_state);
-            }
+            return _feature.UpdateState(state);
         }
         public Task<int> GetDelayTimeRemainingMinutes()
         {
-            return Task.FromResult(_delayRemainingMinutes);
+            return _feature.GetDelayTimeRemainingMinutes();
         }
         public Task<int> GetDelayTimeTotalMinutes()
         {
-            return Task.FromResult(_delayTotalMinutes);
+            return _feature.GetDelayTimeTotalMinutes();
         }
         public Task<int> UpdateDelayTimeRemainingMinutes(int time)
         {
-            lock (_sync)
-            {
-                _delayTotalMinutes = Math.Max(0, time);
-                DelayTimeTotalMinutesChanged?.Invoke(this, _delayTotalMinutes);
-                if (_state > 0)
-                    StartCountdown(_delayTotalMinutes);
-                return Task.FromResult(_delayTotalMinutes);
-            }
+            return _feature.UpdateDelayTimeRemainingMinutes(time);
         }
         public Task<int> TriggerWithoutSave(int state, int delayTimeMinutes)
         {
-            lock (_sync)
-            {
-                Run(state, delayTimeMinutes);
-                return Task.FromResult(_state);
-            }
+            return _feature.TriggerWithoutSave(state, delayTimeMinutes);
         }
 
         public Task SetCommand(string command, string value)
         {
-            _log.Debug("{Name}: command {Command} = {Value}", Name, command, value);
-            return Task.CompletedTask;
-        }
-
-        /// <summary>
-        /// Sets the level and, when on, counts the given minutes down to the auto-off; a level of 0
-        /// or less turns the feature off and ends the countdown.
-        /// </summary>
-        private void Run(int state, int minutes)
-        {
-            SetState(Math.Max(0, state));
-            StartCountdown(_state > 0 ? Math.Max(0, minutes) : 0);
-        }
-
-        private void SetState(int state)
-        {
-            if (_state == state)
-                return;
-            _state = state;
-            StateChanged?.Invoke(this, _state);
-        }
-
-        private void StartCountdown(int minutes)
-        {
-            _countdown?.Dispose();
-            _countdown = null;
-            var run = ++_countdownRun;
-            if (_delayRemainingMinutes != minutes)
-            {
-                _delayRemainingMinutes = minutes;
-                DelayTimeMinutesChanged?.Invoke(this, minutes);
-            }
-            if (minutes > 0)
-                _countdown = Clock.CreateTimer(_ => Tick(run), null, TimeSpan.FromMinutes(1), TimeSpan.FromMinutes(1));
-        }
-
-        private void Tick(int run)
-        {
-            lock (_sync)
-            {
-                if (run != _countdownRun)
-                    return;
-                _delayRemainingMinutes--;
-                DelayTimeMinutesChanged?.Invoke(this, _delayRemainingMinutes);
-                if (_delayRemainingMinutes > 0)
-                    return;
-                _log.Information("{Name}: auto-off delay ran out", Name);
-                Run(0, 0);
-            }
+            return _feature.SetCommand(command, value);
         }
 
         /// <summary>

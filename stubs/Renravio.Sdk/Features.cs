@@ -4,7 +4,10 @@ using RenravioInterfaces.Devices;
 
 namespace RenravioInterfaces;
 
-public interface IFireFeature : IDevice
+/// <summary>
+/// What fire and water features and air-flow systems share: a level (0 = off) and an auto-off delay.
+/// </summary>
+public interface IFeature : IDevice
 {
     Task<bool> On();
     Task<bool> Off();
@@ -16,28 +19,16 @@ public interface IFireFeature : IDevice
     Task<int> TriggerWithoutSave(int state, int delayTimeMinutes);
 }
 
-public interface IWaterFeature : IDevice
+public interface IFireFeature : IFeature
 {
-    Task<bool> On();
-    Task<bool> Off();
-    Task<int> GetState();
-    Task<int> UpdateState(int state);
-    Task<int> GetDelayTimeRemainingMinutes();
-    Task<int> GetDelayTimeTotalMinutes();
-    Task<int> UpdateDelayTimeRemainingMinutes(int time);
-    Task<int> TriggerWithoutSave(int state, int delayTimeMinutes);
 }
 
-public interface IAirFlowSystem : IDevice
+public interface IWaterFeature : IFeature
 {
-    Task<bool> On();
-    Task<bool> Off();
-    Task<int> GetState();
-    Task<int> UpdateState(int state);
-    Task<int> GetDelayTimeRemainingMinutes();
-    Task<int> GetDelayTimeTotalMinutes();
-    Task<int> UpdateDelayTimeRemainingMinutes(int time);
-    Task<int> TriggerWithoutSave(int state, int delayTimeMinutes);
+}
+
+public interface IAirFlowSystem : IFeature
+{
 }
 
 public interface IEntrySystem : IDevice
