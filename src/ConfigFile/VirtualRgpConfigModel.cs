@@ -11,6 +11,8 @@ namespace Renravio.Core.Sub.ConfigFile;
 public class VirtualRgpConfigModel
 {
     public List<ClimateConfig> ClimateZones { get; set; } = new();
+    public List<ShadeAreaJson> LightingAreas { get; set; } = new();
+    public List<ShadeAreaJson> ShadeAreas { get; set; } = new();
 }
 
 public class ZoneConfig

@@ -51,6 +51,20 @@ public static class ProgramHelpers
     }
 
     /// <summary>
+    /// True when the preset (its id, or its number in the area) is an override preset, one the site
+    /// config marks with the option "Override": "true": its recall is left to what overrides it, so
+    /// callers skip it. An id that names no area is the processor's, and every area is looked at.
+    /// </summary>
+    public static bool CheckForOverridePreset(string areaOrProcessorId, string presetId)
+    {
+        var areas = Program.LightsAndShades.TryGetValue(areaOrProcessorId, out var area)
+            ? new[] { area }
+            : Program.LightsAndShades.Values.ToArray();
+        return areas.SelectMany(a => a.Presets.Values)
+            .Any(p => p.Override && (p.Id == presetId || p.Number.ToString() == presetId));
+    }
+
+    /// <summary>
     /// Names the calling client for the log: its reported metadata where it sent any, else its
     /// connection id.
     /// </summary>

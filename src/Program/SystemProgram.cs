@@ -25,6 +25,7 @@ public partial class SystemProgram
     {
         BuildPart(config.ClimateZones, c => c.Id, c => new ClimateZoneInfo(c), ClimateZones,
             _initialization.ReportClimateZoneFailure, _initialization.MarkClimateSystemCompleted);
+        BuildLightsAndShades(config);
     }
 
     /// <summary>

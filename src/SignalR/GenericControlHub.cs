@@ -24,14 +24,14 @@ public abstract class GenericControlHub<TService> : HubWithMetrics
 
     // Generic wrapper for hub executions
     protected async Task<CwsResponse> ExecuteCommand<T>(
-        Func<TService, Task<ServiceResult<T>>> operation,
-        string operationName,
-        ErrorMessageType errorType,
-        string entityId = null)
+        Func<TService, Task<ServiceResult<T>>> serviceMethod,
+        string methodName,
+        ErrorMessageType errorMessageType,
+        string groupId = null)
     {
         try
         {
-            var result = await operation(_service);
+            var result = await serviceMethod(_service);
 
             if (!result.IsSuccess)
                 return result.ErrorResponse;
@@ -59,9 +59,9 @@ public abstract class GenericControlHub<TService> : HubWithMetrics
         }
         catch (Exception ex)
         {
-            var errorMessage = ProgramHelpers.CreateErrorMessage(errorType, operationName, ex, "", "", "", "", "",
-                "", errorType == ErrorMessageType.SourceControl ? entityId : null, "", "",
-                errorType == ErrorMessageType.Lights ? entityId : null, "", "", "", "", "", "");
+            var errorMessage = ProgramHelpers.CreateErrorMessage(errorMessageType, methodName, ex, "", "", "", "", "",
+                "", errorMessageType == ErrorMessageType.SourceControl ? groupId : null, "", "",
+                errorMessageType == ErrorMessageType.Lights ? groupId : null, "", "", "", "", "", "");
             _logger.Error(ex, errorMessage.LogMessage);
             return errorMessage.FrontEndResponse;
         }
@@ -69,14 +69,14 @@ public abstract class GenericControlHub<TService> : HubWithMetrics
 
     // Non-generic overload for void operations
     protected async Task<CwsResponse> ExecuteCommand(
-        Func<TService, Task<ServiceResult>> operation,
-        string operationName,
-        ErrorMessageType errorType,
-        string entityId = null)
+        Func<TService, Task<ServiceResult>> serviceMethod,
+        string methodName,
+        ErrorMessageType errorMessageType,
+        string groupId = null)
     {
         try
         {
-            var result = await operation(_service);
+            var result = await serviceMethod(_service);
 
             if (!result.IsSuccess)
                 return result.ErrorResponse;
@@ -104,9 +104,9 @@ public abstract class GenericControlHub<TService> : HubWithMetrics
         }
         catch (Exception ex)
         {
-            var errorMessage = ProgramHelpers.CreateErrorMessage(errorType, operationName, ex, "", "", "", "", "",
-                "", errorType == ErrorMessageType.SourceControl ? entityId : null, "", "",
-                errorType == ErrorMessageType.Lights ? entityId : null, "", "", "", "", "", "");
+            var errorMessage = ProgramHelpers.CreateErrorMessage(errorMessageType, methodName, ex, "", "", "", "", "",
+                "", errorMessageType == ErrorMessageType.SourceControl ? groupId : null, "", "",
+                errorMessageType == ErrorMessageType.Lights ? groupId : null, "", "", "", "", "", "");
             _logger.Error(ex, errorMessage.LogMessage);
             return errorMessage.FrontEndResponse;
         }

@@ -44,6 +44,8 @@ public class Startup
 
         services.AddSingleton<ISystemInitializationState, SystemInitializationState>();
         services.AddSingleton<ISystemInitializationService, SystemInitializationService>();
+        services.AddSingleton<ILightingService, LightingService>();
+        services.AddSingleton<IShadesService, ShadesService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -54,6 +56,8 @@ public class Startup
         app.UseEndpoints(endpoints =>
         {
             endpoints.MapHub<Version>("/" + nameof(Version));
+            endpoints.MapHub<Lights.LightsControl>("/" + nameof(Lights.LightsControl));
+            endpoints.MapHub<Shades.ShadesControl>("/" + nameof(Shades.ShadesControl));
             endpoints.MapMetrics();
         });
     }
