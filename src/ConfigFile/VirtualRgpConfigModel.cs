@@ -17,6 +17,8 @@ public class VirtualRgpConfigModel
     public List<EntrySystem> EntrySystems { get; set; } = new();
     public List<Doorbell> Doorbells { get; set; } = new();
     public List<ZoneConfig> Zones { get; set; } = new();
+    public List<ShadeAreaJson> LightingAreas { get; set; } = new();
+    public List<ShadeAreaJson> ShadeAreas { get; set; } = new();
 }
 
 public class ZoneConfig

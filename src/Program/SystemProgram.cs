@@ -27,6 +27,7 @@ public partial class SystemProgram
             _initialization.ReportClimateZoneFailure, _initialization.MarkClimateSystemCompleted);
         BuildDevices(config);
         BuildAudio(config);
+        BuildLightsAndShades(config);
     }
 
     /// <summary>

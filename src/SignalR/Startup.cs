@@ -50,6 +50,8 @@ public class Startup
         services.AddSingleton<IClimateService, ClimateService>();
         services.AddSingleton<IDeviceService, DeviceService>();
         services.AddSingleton<IZoneAudioService, ZoneAudioService>();
+        services.AddSingleton<ILightingService, LightingService>();
+        services.AddSingleton<IShadesService, ShadesService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -64,6 +66,8 @@ public class Startup
             endpoints.MapHub<DeviceControl>("/" + nameof(DeviceControl));
             endpoints.MapHub<ZoneAudio>("/" + nameof(ZoneAudio));
             endpoints.MapHub<AudioShow>("/" + nameof(AudioShow));
+            endpoints.MapHub<Lights.LightsControl>("/" + nameof(Lights.LightsControl));
+            endpoints.MapHub<Shades.ShadesControl>("/" + nameof(Shades.ShadesControl));
             endpoints.MapMetrics();
         });
     }
