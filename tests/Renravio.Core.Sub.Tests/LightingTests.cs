@@ -376,7 +376,7 @@ public class LightingTests(ProgramFixture program)
             logged = program.LogEvents.Single(e => e.Level == LogEventLevel.Error && e.RenderMessage().Contains(unknown));
         var meta = ((DictionaryValue)logged.Properties["ClientMeta"]).Elements
             .ToDictionary(kv => (string)kv.Key.Value!, kv => (string)((ScalarValue)kv.Value).Value!);
-        Assert.True(meta.Count <= 16);
+        Assert.Equal(16, meta.Count);
         Assert.Equal(256, meta["k03"].Length);
         Assert.Equal("merged", meta["k00"]);
     }
