@@ -11,7 +11,6 @@ using Renravio.Core.Sub.Interfaces;
 using Renravio.Core.Sub.Program;
 using RenravioInterfaces;
 using Serilog;
-using ILogger = Serilog.ILogger;
 
 namespace Renravio.Core.Sub;
 

@@ -34,7 +34,6 @@ public class AudioZone
     {
         _config = config;
         Id = config.Id;
-        Name = config.Name;
         MaxVolume = Option("MaxVolume", 100);
         StartupVolumeLevel = Option("StartupVolume", 50);
         StartupRampTime = Option("StartupRamp", 0);
@@ -45,11 +44,10 @@ public class AudioZone
         Followers = config.Follows ?? new();
         AudioRouter = (config.AudioControls ?? new())
             .Where(c => c.Type == nameof(QscControlTypes.Router))
-            .ToDictionary(c => c.Id, c => (IAudioRouter)new AudioRouter(c.Id, c.Name, c.Output));
+            .ToDictionary(c => c.Id, c => (IAudioRouter)new AudioRouter(c.Id, c.Output));
     }
 
     public string Id { get; }
-    public string Name { get; }
     public int MaxVolume { get; set; }
     public int StartupVolumeLevel { get; set; }
     public int StartupRampTime { get; set; }
@@ -226,15 +224,13 @@ public class AudioZone
 /// <summary>A router output of a zone and the DSP input it takes (0 = none).</summary>
 public class AudioRouter : IAudioRouter
 {
-    public AudioRouter(string id, string name, int output)
+    public AudioRouter(string id, int output)
     {
         Id = id;
-        Name = name;
         Output = output;
     }
 
     public string Id { get; }
-    public string Name { get; }
     public int Output { get; }
     public int Input { get; set; }
 }

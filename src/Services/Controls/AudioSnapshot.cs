@@ -14,11 +14,9 @@ public class AudioSnapshot
     public AudioSnapshot(AudioControl config)
     {
         Id = config.Id;
-        Name = config.Name;
     }
 
     public string Id { get; }
-    public string Name { get; }
     public List<string> ZoneIds { get; } = new();
 
     public async Task<bool> SavePreset(string snapshotId, int presetNumber)
