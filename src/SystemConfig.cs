@@ -45,6 +45,8 @@ public class SystemConfig : ISystemConfig
                 })
                 .Build();
             var settings = _host.Services.GetRequiredService<IConfiguration>();
+            ProgramHelpers.HostServices = _host.Services;
+            ProgramHelpers.MainServiceUrl = settings["MainServiceUrl"] ?? ProgramHelpers.MainServiceUrl;
             var siteConfigPath = Path.Combine(AppContext.BaseDirectory, settings["SiteConfig"] ?? "config/site.json");
             _log.Information("Loading site configuration {Path}", siteConfigPath);
             var siteConfig = JsonConvert.DeserializeObject<ConfigFile.VirtualRgpConfigModel>(File.ReadAllText(siteConfigPath));

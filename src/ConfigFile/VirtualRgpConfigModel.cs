@@ -19,6 +19,10 @@ public class VirtualRgpConfigModel
     public List<ZoneConfig> Zones { get; set; } = new();
     public List<ShadeAreaJson> LightingAreas { get; set; } = new();
     public List<ShadeAreaJson> ShadeAreas { get; set; } = new();
+    public string ProcessorId { get; set; }
+    public double Latitude { get; set; }
+    public double Longitude { get; set; }
+    public string TimeZone { get; set; }
 }
 
 public class ZoneConfig

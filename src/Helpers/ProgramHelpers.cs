@@ -1,7 +1,9 @@
 using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.DependencyInjection;
 using Renravio.Core.Sub.Models;
 using Renravio.Core.Sub.Program;
 using Renravio.Core.Sub.SignalR;
+using RenravioInterfaces;
 using ILogger = Serilog.ILogger;
 
 namespace Renravio.Core.Sub.Helpers;
@@ -75,6 +77,29 @@ public static class ProgramHelpers
         log.Debug("No client metadata for connection {ConnectionId}", context.ConnectionId);
         return context.ConnectionId;
     }
+
+    #region Site, services and scheduled events
+
+    /// <summary>The site's position and time zone (site config), for the astronomical clock.</summary>
+    public static double Latitude { get; set; }
+    public static double Longitude { get; set; }
+    public static TimeZoneInfo TimeZone { get; set; } = TimeZoneInfo.Local;
+
+    /// <summary>Where the main service answers GET /api/dynamicsettings (setting MainServiceUrl).</summary>
+    public static string MainServiceUrl { get; set; } = "http://main-service";
+
+    /// <summary>The web host's services, for the hubs' contexts outside a hub call.</summary>
+    public static IServiceProvider HostServices { get; set; }
+
+    /// <summary>Runs the action with the hub's context, to send to its clients.</summary>
+    public static void RunInHubContext<THub>(Action<IHubContext<THub>> action) where THub : Hub
+        => action(HostServices.GetRequiredService<IHubContext<THub>>());
+
+    /// <summary>The scheduled event with this id, or null.</summary>
+    public static async Task<ScheduleObject> GetScheduleEventById(string scheduleEventId)
+        => (await Program.Scheduler.GetAllScheduleEvents()).FirstOrDefault(e => e.Id == scheduleEventId);
+
+    #endregion
 
     #region Initialization state
 
