@@ -3,22 +3,16 @@ using Microsoft.AspNetCore.SignalR;
 using Newtonsoft.Json;
 using Nova.Services.MessageQueueHelpers.Models;
 using Nova.Services.MessageQueueHelpers.Services;
-using Renravio.Core.Sub.Database;
 using Renravio.Core.Sub.Helpers;
-using Renravio.Core.Sub.Middleware;
 using Renravio.Core.Sub.Models;
-using Renravio.Core.Sub.SignalR.AreaControl;
 using Renravio.Core.Sub.SignalR.Mixer;
 using Renravio.Core.Sub.SignalR.ZoneControl;
-using Renravio.Core.Sub.SignalR.VideoComponents;
-using Renravio.Core.Sub.SignalR.VideoWall;
 using RenravioInterfaces;
 using RenravioInterfaces.Climate;
 using RenravioInterfaces.Devices;
 using RenravioInterfaces.Messages;
 using RenravioInterfaces.Scheduler;
 using static RenravioInterfaces.LoadType;
-using PresetControl = Renravio.Core.Sub.SignalR.AreaControl.PresetControl;
 
 
 namespace Renravio.Core.Sub.Program;
@@ -263,9 +257,9 @@ public class TriggerHandler
             {
                 var wallId = action.Parameters[0];
                 var layerId = action.Parameters[1];
-                var sourceId = action.Parameters[2];
+                var layerSourceId = action.Parameters[2];
 
-                TriggerVideoWallAction(wallId, [layerId, sourceId], VideoWallChangeLayerSourceTrigger);
+                TriggerVideoWallAction(wallId, [layerId, layerSourceId], VideoWallChangeLayerSourceTrigger);
             }
 
                 break;
@@ -1031,9 +1025,9 @@ public class TriggerHandler
                     return;
                 }
 
-                // The directive index and timeout in seconds are passed on as given.
-                // TriggerWithoutSave is used for scheduled runs.
-                await fireFeature.TriggerWithoutSave(directive, timeout);
+                // The timeout is in seconds and the auto-off in minutes: a part minute counts as a
+                // whole one, and 0 means no auto-off. TriggerWithoutSave is used for scheduled runs.
+                await fireFeature.TriggerWithoutSave(directive, (timeout + 59) / 60);
                 break;
             }
             case WaterFeatureTrigger:
@@ -1048,7 +1042,7 @@ public class TriggerHandler
                     return;
                 }
 
-                await waterFeature.TriggerWithoutSave(directive, timeout);
+                await waterFeature.TriggerWithoutSave(directive, (timeout + 59) / 60);
                 break;
             }
             case AirFlowSystemTrigger:
@@ -1063,7 +1057,7 @@ public class TriggerHandler
                     return;
                 }
 
-                await airFlowSystem.TriggerWithoutSave(directive, timeout);
+                await airFlowSystem.TriggerWithoutSave(directive, (timeout + 59) / 60);
                 break;
             }
             case FireFeatureDelayTrigger:
@@ -1793,7 +1787,7 @@ public class TriggerHandler
     {
         try
         {
-            var req = new HttpRequestMessage(HttpMethod.Get, $"http://main-service/api/dynamicsettings");
+            var req = new HttpRequestMessage(HttpMethod.Get, $"{MainServiceUrl}/api/dynamicsettings");
             var res = await _client.SendAsync(req);
             res.EnsureSuccessStatusCode();
             // A body of JSON null deserializes to null and is returned as it is.

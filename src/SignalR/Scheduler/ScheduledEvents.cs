@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.SignalR;
 using Renravio.Core.Sub.Helpers;
-using static Renravio.Core.Sub.Helpers.ProgramHelpers;
 using RenravioInterfaces;
 using Serilog;
 using System;
@@ -10,6 +9,7 @@ using System.Threading.Tasks;
 
 namespace Renravio.Core.Sub.SignalR.Scheduler
 {
+    using static Renravio.Core.Sub.Helpers.ProgramHelpers;
     public class ScheduledEvents : HubWithMetrics
     {
         private readonly ILogger log = Log.ForContext<ScheduledEvents>();
@@ -72,8 +72,8 @@ namespace Renravio.Core.Sub.SignalR.Scheduler
 
         private async Task<CwsResponse> TriggerScheduleEventPriv(ScheduleObject obj)
         {
-            // Both flags are passed as true for every manual trigger from this hub.
-            await Program.TriggerScheduleEvent(obj, true, true);
+            // A manual trigger from this hub runs the event even when it is disabled.
+            await Program.TriggerScheduleEvent(obj, true);
             return new()
             {
                 Status = "Success",
