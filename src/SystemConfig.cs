@@ -50,6 +50,7 @@ public class SystemConfig : ISystemConfig
             var siteConfig = JsonConvert.DeserializeObject<ConfigFile.VirtualRgpConfigModel>(File.ReadAllText(siteConfigPath));
 
             ProgramHelpers.Program = new SystemProgram(_host.Services.GetRequiredService<ISystemInitializationService>());
+            ProgramHelpers.Program.Persistence = new Database.FileStatePersistence(Path.Combine(AppContext.BaseDirectory, settings["DataFolder"] ?? "data"));
             ProgramHelpers.Program.Build(siteConfig);
 
             _host.StartAsync().GetAwaiter().GetResult();

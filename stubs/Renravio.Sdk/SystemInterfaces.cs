@@ -10,3 +10,13 @@ public interface ISystemInformation
 {
     int ApplicationNumber { get; }
 }
+
+/// <summary>The area's do-not-disturb and cleaning state (the plug-in implements it).</summary>
+public interface IAreaState
+{
+}
+
+/// <summary>The controller's program options.</summary>
+public interface IProgramOptions
+{
+}

@@ -29,6 +29,7 @@ public sealed class ProgramFixture : IDisposable, ILogEventSink
         BaseUrl = $"http://127.0.0.1:{port}";
         Environment.SetEnvironmentVariable("ASPNETCORE_URLS", BaseUrl);
         Environment.SetEnvironmentVariable("SiteConfig", Path.Combine(AppContext.BaseDirectory, "test-site.json"));
+        Environment.SetEnvironmentVariable("DataFolder", Directory.CreateTempSubdirectory("sub-program-").FullName);
 
         _ = new SystemConfig(_events, new TestInformation());
         Log.Logger = new LoggerConfiguration().MinimumLevel.Debug().Enrich.FromLogContext().WriteTo.Sink(this).CreateLogger();
