@@ -19,6 +19,8 @@ public class VirtualRgpConfigModel
     public List<ZoneConfig> Zones { get; set; } = new();
     public List<ShadeAreaJson> LightingAreas { get; set; } = new();
     public List<ShadeAreaJson> ShadeAreas { get; set; } = new();
+    public List<MixerInputMap> MixerMaps { get; set; } = new();
+    public List<MicConfig> Microphones { get; set; } = new();
 }
 
 public class ZoneConfig

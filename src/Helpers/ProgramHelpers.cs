@@ -14,6 +14,9 @@ public static class ProgramHelpers
 {
     public static SystemProgram Program { get; set; }
 
+    /// <summary>The running program's mixer with this id; throws for an unknown id.</summary>
+    public static Services.Controls.AudioMixer GetMixer(string mixerId) => Program.GetMixer(mixerId);
+
     /// <summary>
     /// Builds the log text and the front-end reply for a failure. Every id that is not empty is
     /// named in both.

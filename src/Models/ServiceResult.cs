@@ -25,9 +25,9 @@ public class ServiceResult<T>
     /// <summary>
     /// On failure Data stays default(T), so callers must check IsSuccess before reading it.
     /// </summary>
-    public static ServiceResult<T> Failure(CwsResponse errorResponse)
+    public static ServiceResult<T> Failure(CwsResponse message)
     {
-        return new ServiceResult<T> { IsSuccess = false, ErrorResponse = errorResponse };
+        return new ServiceResult<T> { IsSuccess = false, ErrorResponse = message };
     }
 }
 
@@ -49,8 +49,8 @@ public class ServiceResult : ServiceResult<object>
     /// <summary>
     /// This hides the base Failure so the call returns the non-generic type.
     /// </summary>
-    public static new ServiceResult Failure(CwsResponse errorResponse)
+    public static new ServiceResult Failure(CwsResponse message)
     {
-        return new ServiceResult { IsSuccess = false, ErrorResponse = errorResponse };
+        return new ServiceResult { IsSuccess = false, ErrorResponse = message };
     }
 }

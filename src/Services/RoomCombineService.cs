@@ -5,12 +5,8 @@ using Serilog;
 
 using Renravio.Core.Sub.Models;
 using Renravio.Core.Sub.Helpers;
-using Renravio.Core.Sub.Services.Helpers;
 using Renravio.Core.Sub.Models.Zones;
-using TcpControl;
-using Renravio.Core.Sub.Models.Requests.AudioControls;
 using RenravioInterfaces;
-using Nova.Services.MessageQueueHelpers;
 using Renravio.Core.Sub.Interfaces;
 
 namespace Renravio.Core.Sub.Services {

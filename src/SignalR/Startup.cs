@@ -52,6 +52,8 @@ public class Startup
         services.AddSingleton<IZoneAudioService, ZoneAudioService>();
         services.AddSingleton<ILightingService, LightingService>();
         services.AddSingleton<IShadesService, ShadesService>();
+        services.AddSingleton<IMixerService, MixerService>();
+        services.AddSingleton<IRoomCombineService, RoomCombineService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -68,6 +70,9 @@ public class Startup
             endpoints.MapHub<AudioShow>("/" + nameof(AudioShow));
             endpoints.MapHub<Lights.LightsControl>("/" + nameof(Lights.LightsControl));
             endpoints.MapHub<Shades.ShadesControl>("/" + nameof(Shades.ShadesControl));
+            endpoints.MapHub<Mixer.MixerControl>("/" + nameof(Mixer.MixerControl));
+            endpoints.MapHub<Microphone.MicController>("/" + nameof(Microphone.MicController));
+            endpoints.MapHub<RoomCombine.RoomCombine>("/" + nameof(RoomCombine.RoomCombine));
             endpoints.MapMetrics();
         });
     }

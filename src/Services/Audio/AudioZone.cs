@@ -12,7 +12,7 @@ namespace Renravio.Core.Sub.Services.Audio;
 /// Settings come from the zone's Options: MaxVolume, StartupVolume, StartupRamp (seconds), Bass,
 /// Treble and Volume (the level at start, else the startup level).
 /// </summary>
-public class AudioZone
+public partial class AudioZone
 {
     public const double MinDb = -80;
     public const double MaxDb = 0;

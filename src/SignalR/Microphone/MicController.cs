@@ -33,14 +33,13 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                     await pwr.SetPhantomPower(value);
                     bool cmdStatus = pwr.GetPhantomPower();
                     int output = pwr.Output;
-                    // FirstOrDefault returns null when no microphone maps to this phantom power.
-                    // The next line then throws after the hardware has already switched, and the
-                    // caller gets an error response.
+                    // FirstOrDefault returns null when no microphone maps to this phantom power;
+                    // the event then carries no mic id.
                     var micId = ProgramHelpers.Program.MicrophoneConfigs.Values.FirstOrDefault(x => x.PhantomPowerId == pwr.Id);
 
                     // The event carries the requested value, not the read-back state. Other
                     // clients can therefore be told a state the device did not reach.
-                    await Clients.Others.SendAsync("PhantomPowerChanged", micId.MicId, output, value);
+                    await Clients.Others.SendAsync("PhantomPowerChanged", micId?.MicId, output, value);
 
                     return new CwsResponse
                     {
@@ -254,12 +253,10 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                     var pwr = ProgramHelpers.Program.GetInputToggle(id);
                     await pwr.SetToggleState(pwr.Input, value);
                     int output = pwr.Input;
-                    // This is a null reverse lookup risk, as in SetPhantomPowerId. When the toggle
-                    // is not assigned to a microphone, the change is applied but the call reports
-                    // an error.
+                    // As in SetPhantomPowerId, a toggle no microphone names sends no mic id.
                     var micId = ProgramHelpers.Program.MicrophoneConfigs.Values.FirstOrDefault(x => x.LineLevelId == pwr.Id);
 
-                    await Clients.Others.SendAsync("LineLevelChanged", micId.MicId, output, value);
+                    await Clients.Others.SendAsync("LineLevelChanged", micId?.MicId, output, value);
 
                     bool cmdStatus = pwr.GetToggleStatus(pwr.Input);
 

@@ -80,7 +80,7 @@ public class MixerControl : GenericControlHub<IMixerService>
             int broadcastOutput = data.Output;
             bool broadcastMuteStatus = data.MuteStatus;
 
-            await Clients.Others.SendAsync("MixerInputMuteChanges", broadcastMixerId, broadcastOutput, broadcastMuteStatus);
+            await Clients.Others.SendAsync("MixerOutputMuteChanges", broadcastMixerId, broadcastOutput, broadcastMuteStatus);
         }
         return result;
     }

@@ -4,13 +4,13 @@ using Renravio.Core.Sub.Models.Zones;
 using Renravio.Core.Sub.Interfaces;
 using Renravio.Core.Sub.Services.Controls;
 using Renravio.Core.Sub.Helpers;
-using Renravio.Core.Sub.Helpers.ProgramHelpers;
 using Renravio.Core.Sub.Models;
 using Serilog;
 using Renravio.Core.Sub.Services.Audio;
 
 namespace Renravio.Core.Sub.SignalR.RoomCombine
 {
+	using static Renravio.Core.Sub.Helpers.ProgramHelpers;
 	/// <summary>
 	/// Each hub method delegates to the service through ExecuteCommand, which receives the command
 	/// name, error category and combine id for its handling.
@@ -109,13 +109,12 @@ namespace Renravio.Core.Sub.SignalR.RoomCombine
 				combineid
 			);
 
-			// Only Message[0] is read; its Status is cast to bool at runtime, so a non-bool Status
-			// throws after the wall has already been set.
+			// Only Message[0] is read: the wall state the service read back.
 			if (result.Status == "Success" && result.Message.Count > 0)
 			{
 				// Broadcast the wall state update to the other clients
 				dynamic data = result.Message[0];
-				var wallStatus = (bool)data.Status;
+				var wallStatus = (bool)data.walls;
 				await Clients.Others.SendAsync("WallChanged", combineid, wall, wallStatus);
 			}
 
@@ -138,9 +137,8 @@ namespace Renravio.Core.Sub.SignalR.RoomCombine
 			{
 				// Broadcast the wall config status update to all clients
 				dynamic data = result.Message[0];
-				// Status is cast to string at runtime, so a service that returns a non-string
-				// Status throws here after the config has already been stored.
-				var wallConfigStatus = (string)data.Status;
+				// The service returns the read-back config string under "walls".
+				var wallConfigStatus = (string)data.walls;
 				// Unlike SetWall, this goes to All clients, so the caller also receives
 				// WallConfigChanged alongside its own response.
 				await Clients.All.SendAsync("WallConfigChanged", combineid, wall, wallConfigStatus);

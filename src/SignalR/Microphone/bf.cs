@@ -1,0 +1,9 @@
+namespace Renravio.Core.Sub.SignalR.Microphone;
+
+/// <summary>The value a microphone call reads back, as one item of its response.</summary>
+public class bf<T>
+{
+    public bf(T value) => Value = value;
+
+    public T Value { get; }
+}
