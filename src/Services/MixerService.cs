@@ -151,7 +151,7 @@ public class MixerService : IMixerService
         try
         {
             var mxr = ProgramHelpers.Program.GetMixer(mixerId);
-            // The response returns both the requested Setting and the GainPercent read back
+            // The response returns both the requested Value and the GainPercent read back
             // afterwards; these can differ when the device clamps or is still ramping over the
             // given ramp time.
             await mxr.SetInputGainPercent(input, value, ramp);
@@ -181,7 +181,7 @@ public class MixerService : IMixerService
         {
             var mxr = ProgramHelpers.Program.GetMixer(mixerId);
             // The dB value is set as an int but read back as the mixer reports it, so GainDb may
-            // carry a fractional value that Setting cannot.
+            // carry a fractional value that Value cannot.
             await mxr.SetInputGainDb(input, value, ramp);
             var gainDb = await mxr.GetGainInputDb(input);
             return ServiceResult<object>.Success(new { MixerId = (string)mixerId, Input = input, Value = value, GainDb = gainDb });
