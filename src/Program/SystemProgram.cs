@@ -29,6 +29,7 @@ public partial class SystemProgram
         BuildAudio(config);
         BuildLightsAndShades(config);
         BuildAreaState();
+        BuildMixers(config);
     }
 
     /// <summary>
