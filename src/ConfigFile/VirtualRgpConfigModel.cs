@@ -19,6 +19,9 @@ public class VirtualRgpConfigModel
     public List<ZoneConfig> Zones { get; set; } = new();
     public List<ShadeAreaJson> LightingAreas { get; set; } = new();
     public List<ShadeAreaJson> ShadeAreas { get; set; } = new();
+    public List<VideoWallConfig> VideoWalls { get; set; } = new();
+    /// <summary>The relay chassis: each card's relays, keyed by relay id in Program.Relays.</summary>
+    public List<ChassisSettings> Chassis { get; set; } = new();
 }
 
 public class ZoneConfig

@@ -28,6 +28,7 @@ public partial class SystemProgram
         BuildDevices(config);
         BuildAudio(config);
         BuildLightsAndShades(config);
+        BuildVideo(config);
     }
 
     /// <summary>

@@ -1,11 +1,10 @@
 using Renravio.Core.Sub.Helpers;
-using Renravio.Core.Sub.Helpers.ProgramHelpers;
+using static Renravio.Core.Sub.Helpers.ProgramHelpers;
 using Newtonsoft.Json;
 using RenravioInterfaces;
 using Serilog;
 using Renravio.Core.Sub.Interfaces;
 using Renravio.Core.Sub.Models;
-using Renravio.Core.Sub.Models.Bases;
 using Renravio.Core.Sub.Models.Displays;
 using Renravio.Core.Sub.Models.Relays;
 using Renravio.Core.Sub.Models.Sources;
@@ -100,7 +99,7 @@ public class ZoneVideoService : IZoneVideoService
     }
 
     /// <summary>
-    /// Uses the same result shape as the reboot calls.
+    /// Uses the same result shape as the reboot calls, with the action "power".
     /// </summary>
     public Task<ServiceResult> VideoWallPowerOff(WallId wallId)
     {
@@ -113,7 +112,7 @@ public class ZoneVideoService : IZoneVideoService
             }
 
             wall.VideoWallOff();
-            var result = new { action = "reboot", result = "true" };
+            var result = new { action = "power", result = "true" };
             return Task.FromResult(ServiceResult.Success(result));
         }
         catch (Exception ex)
@@ -139,7 +138,7 @@ public class ZoneVideoService : IZoneVideoService
             }
 
             wall.VideoWallPower(state);
-            var result = new { action = "reboot", result = "true" };
+            var result = new { action = "power", result = "true" };
             return Task.FromResult(ServiceResult.Success(result));
         }
         catch (Exception ex)
@@ -990,7 +989,7 @@ public class ZoneVideoService : IZoneVideoService
             
 
             // Each layer id is looked up as a display id.
-            var display = ProgramHelpers.Program.Displays[layer];
+            var display = ProgramHelpers.Program.Displays.GetValueOrDefault(layer);
             if (display == null)
             {
                 outputDict.Add(layer, Guid.Empty.ToString());

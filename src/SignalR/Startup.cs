@@ -52,6 +52,7 @@ public class Startup
         services.AddSingleton<IZoneAudioService, ZoneAudioService>();
         services.AddSingleton<ILightingService, LightingService>();
         services.AddSingleton<IShadesService, ShadesService>();
+        services.AddSingleton<IZoneVideoService, ZoneVideoService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -68,6 +69,8 @@ public class Startup
             endpoints.MapHub<AudioShow>("/" + nameof(AudioShow));
             endpoints.MapHub<Lights.LightsControl>("/" + nameof(Lights.LightsControl));
             endpoints.MapHub<Shades.ShadesControl>("/" + nameof(Shades.ShadesControl));
+            endpoints.MapHub<ZoneVideo>("/" + nameof(ZoneVideo));
+            endpoints.MapHub<ZoneAudioVideo>("/" + nameof(ZoneAudioVideo));
             endpoints.MapMetrics();
         });
     }

@@ -103,11 +103,23 @@ public class AudioZone
     /// takes the source's input (a stereo source: input, input + 1, ...), 0 when off. A zone turned
     /// on from off goes to its startup level over its startup ramp.
     /// </summary>
-    public async Task<bool> SetRoute(string sourceId)
+    public Task<bool> SetRoute(string sourceId) => Route(sourceId == Off ? null
+        : AvailableSources.FirstOrDefault(s => s.Id == sourceId)
+          ?? throw new ArgumentException($"Source {sourceId} is not available to zone {Id}"));
+
+    /// <summary>
+    /// The same route by the source's input (0 = off): the available source on that input,
+    /// preferring one of the same stereo setting.
+    /// </summary>
+    public Task<bool> SetARoute(int input, bool? stereo) => Route(SourceOnInput(input, stereo));
+
+    private AudioZoneSourceConfig SourceOnInput(int input, bool? stereo) => input == 0 ? null
+        : AvailableSources.Where(s => s.Input == input).OrderBy(s => s.Stereo == stereo ? 0 : 1).FirstOrDefault()
+          ?? throw new ArgumentException($"No source on input {input} is available to zone {Id}");
+
+    private async Task<bool> Route(AudioZoneSourceConfig source)
     {
-        var off = sourceId == Off;
-        var source = off ? null : AvailableSources.FirstOrDefault(s => s.Id == sourceId)
-            ?? throw new ArgumentException($"Source {sourceId} is not available to zone {Id}");
+        var off = source == null;
         var wasOff = _route == Off;
         _route = off ? Off : source.Id;
         var routers = AudioRouter.Values.Cast<AudioRouter>().ToList();
@@ -135,6 +147,10 @@ public class AudioZone
         }
         return status;
     }
+
+    /// <summary>The followers by input (0 = off): they take this zone's source on that input.</summary>
+    public Task<Dictionary<string, bool>> SetFollowers(int input, bool stereo) =>
+        SetFollowers(SourceOnInput(input, stereo)?.Id ?? Off);
 
     /// <summary>While pressed, steps the level up until the max volume; released, stops.</summary>
     public bool VolumeUpTrigger(bool state) => Button(state, ButtonStep);
