@@ -30,6 +30,7 @@ public partial class SystemProgram
         BuildLightsAndShades(config);
         BuildAreaState();
         BuildMixers(config);
+        BuildVideo(config);
     }
 
     /// <summary>

@@ -54,6 +54,7 @@ public class Startup
         services.AddSingleton<IShadesService, ShadesService>();
         services.AddSingleton<IMixerService, MixerService>();
         services.AddSingleton<IRoomCombineService, RoomCombineService>();
+        services.AddSingleton<IZoneVideoService, ZoneVideoService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -73,6 +74,8 @@ public class Startup
             endpoints.MapHub<Mixer.MixerControl>("/" + nameof(Mixer.MixerControl));
             endpoints.MapHub<Microphone.MicController>("/" + nameof(Microphone.MicController));
             endpoints.MapHub<RoomCombine.RoomCombine>("/" + nameof(RoomCombine.RoomCombine));
+            endpoints.MapHub<ZoneVideo>("/" + nameof(ZoneVideo));
+            endpoints.MapHub<ZoneAudioVideo>("/" + nameof(ZoneAudioVideo));
             endpoints.MapMetrics();
         });
     }
