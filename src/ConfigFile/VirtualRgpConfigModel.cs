@@ -23,6 +23,11 @@ public class VirtualRgpConfigModel
     public double Latitude { get; set; }
     public double Longitude { get; set; }
     public string TimeZone { get; set; }
+    public List<MixerInputMap> MixerMaps { get; set; } = new();
+    public List<MicConfig> Microphones { get; set; } = new();
+    public List<VideoWallConfig> VideoWalls { get; set; } = new();
+    /// <summary>The relay chassis: each card's relays, keyed by relay id in Program.Relays.</summary>
+    public List<ChassisSettings> Chassis { get; set; } = new();
 }
 
 public class ZoneConfig

@@ -29,6 +29,9 @@ public partial class SystemProgram
         BuildAudio(config);
         BuildLightsAndShades(config);
         BuildScheduler(config);
+        BuildAreaState();
+        BuildMixers(config);
+        BuildVideo(config);
     }
 
     /// <summary>
