@@ -50,6 +50,8 @@ public class SystemConfig : ISystemConfig
             var siteConfig = JsonConvert.DeserializeObject<ConfigFile.VirtualRgpConfigModel>(File.ReadAllText(siteConfigPath));
 
             ProgramHelpers.Program = new SystemProgram(_host.Services.GetRequiredService<ISystemInitializationService>());
+            SourceFile = new ConfigFile.SourceMainConfig { Sources = siteConfig.Sources };
+            ProgramHelpers.Program.UpdateMainSources += ProgramOnUpdateMainSources;
             ProgramHelpers.Program.Build(siteConfig);
 
             _host.StartAsync().GetAwaiter().GetResult();

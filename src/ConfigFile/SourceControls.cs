@@ -20,9 +20,17 @@ namespace Renravio.Core.Sub.ConfigFile
     }
 
     /// <summary>
-    /// One entry of SourceMainConfig.Sources; nothing reads a member.
+    /// One entry of SourceMainConfig.Sources. Digitals, Analogs and Serials give the source's
+    /// signals by index with their values at start; Route, when set, is the source's stream
+    /// endpoint, sent with the time-to-live Ttl (1-255).
     /// </summary>
-    public class SourceConfig
+    public class SourceConfig : SourceJson
     {
+        public bool Controllable { get; set; }
+        public Dictionary<int, bool> Digitals { get; set; }
+        public Dictionary<int, ushort> Analogs { get; set; }
+        public Dictionary<int, string> Serials { get; set; }
+        public SourceRouteInfo Route { get; set; }
+        public int Ttl { get; set; } = 64;
     }
 }

@@ -19,6 +19,8 @@ public class VirtualRgpConfigModel
     public List<ZoneConfig> Zones { get; set; } = new();
     public List<ShadeAreaJson> LightingAreas { get; set; } = new();
     public List<ShadeAreaJson> ShadeAreas { get; set; } = new();
+    public List<SourceConfig> Sources { get; set; } = new();
+    public List<Helpers.GroupInfo> Groups { get; set; } = new();
 }
 
 public class ZoneConfig

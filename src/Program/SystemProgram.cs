@@ -14,7 +14,6 @@ public partial class SystemProgram
 {
     private readonly ILogger _log = Log.ForContext<SystemProgram>();
     private readonly ISystemInitializationService _initialization;
-    private SourceMainConfig _mainSourceConfig;
 
     public SystemProgram(ISystemInitializationService initialization)
     {
@@ -28,6 +27,8 @@ public partial class SystemProgram
         BuildDevices(config);
         BuildAudio(config);
         BuildLightsAndShades(config);
+        BuildSources();
+        BuildGroups(config);
     }
 
     /// <summary>
@@ -55,11 +56,6 @@ public partial class SystemProgram
             }
         }
         mark(success);
-    }
-
-    public void UpdateMainSourceConfig(SourceMainConfig config)
-    {
-        _mainSourceConfig = config;
     }
 
     public Dictionary<string, ClimateZoneInfo> ClimateZones { get; } = new();

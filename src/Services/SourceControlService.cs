@@ -103,9 +103,7 @@ public class SourceControlService : ISourceControlService
         try
         {
             var src = ProgramHelpers.Program.GetSource(sourceid);
-            // The value sits under the key "digital" here too, the same shape GetDigitalValue
-            // returns.
-            List<object> data = [new {digital = src.GetAnalog(number)}];
+            List<object> data = [new {analog = src.GetAnalog(number)}];
             return ServiceResult<object>.Success(data);
         }
         catch (Exception e)
@@ -122,9 +120,7 @@ public class SourceControlService : ISourceControlService
         try
         {
             var src = ProgramHelpers.Program.GetSource(sourceid);
-            // The value sits under the key "digital" here too, the same shape GetDigitalValue
-            // returns.
-            List<object> data = [new {digital = src.GetSerial(number)}];
+            List<object> data = [new {serial = src.GetSerial(number)}];
             return ServiceResult<object>.Success(data);
         }
         catch (Exception e)

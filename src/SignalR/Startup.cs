@@ -52,6 +52,9 @@ public class Startup
         services.AddSingleton<IZoneAudioService, ZoneAudioService>();
         services.AddSingleton<ILightingService, LightingService>();
         services.AddSingleton<IShadesService, ShadesService>();
+        services.AddSingleton<ISourceControlService, SourceControlService>();
+        services.AddSingleton<ISourceInfoService, SourceInfoService>();
+        services.AddSingleton<IGroupsService, GroupsService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -68,6 +71,9 @@ public class Startup
             endpoints.MapHub<AudioShow>("/" + nameof(AudioShow));
             endpoints.MapHub<Lights.LightsControl>("/" + nameof(Lights.LightsControl));
             endpoints.MapHub<Shades.ShadesControl>("/" + nameof(Shades.ShadesControl));
+            endpoints.MapHub<SourceControl.SourceControl>("/" + nameof(SourceControl.SourceControl));
+            endpoints.MapHub<SourceControl.SourceInfo>("/" + nameof(SourceControl.SourceInfo));
+            endpoints.MapHub<Groups.GroupsControl>("/" + nameof(Groups.GroupsControl));
             endpoints.MapMetrics();
         });
     }

@@ -49,7 +49,7 @@ public class GroupsControl : GenericControlHub<IGroupsService>
         return ExecuteCommand<object>(service => Task.FromResult(service.GetGroup(groupId)), "GetGroup", ErrorMessageType.Groups, groupId);
     }
 
-    public async Task<CwsResponse> CreateGroup(GroupInfo groupInfo)
+    public async Task<CwsResponse> CreateGroup(Helpers.GroupInfo groupInfo)
     {
 
         // groupInfo.Id is read while the arguments are built, so a null groupInfo throws here
@@ -66,7 +66,7 @@ public class GroupsControl : GenericControlHub<IGroupsService>
         return result;
     }
 
-    public async Task<CwsResponse> UpdateGroup(GroupInfo groupInfo)
+    public async Task<CwsResponse> UpdateGroup(Helpers.GroupInfo groupInfo)
     {
         var result = await ExecuteCommand(service => service.UpdateGroup(groupInfo), "UpdateGroup", ErrorMessageType.Groups, groupInfo.Id);
         if (result.Status == "Success")

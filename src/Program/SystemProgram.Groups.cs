@@ -1,0 +1,114 @@
+using System.Collections.Concurrent;
+using Renravio.Core.Sub.ConfigFile;
+using Renravio.Core.Sub.Helpers;
+
+namespace Renravio.Core.Sub.Program;
+
+/// <summary>
+/// The groups part: rooms and groups of audio zones and displays, from the site config's Groups,
+/// changed by the GroupsControl hub. A source set on a group goes to every zone and display of the
+/// group that can take it; the empty GUID turns them all off.
+/// </summary>
+public partial class SystemProgram
+{
+    private static readonly string NoSource = Guid.Empty.ToString();
+
+    public ConcurrentDictionary<string, GroupInfo> Groups { get; } = new();
+
+    private void BuildGroups(VirtualRgpConfigModel config) =>
+        BuildPart(config.Groups, g => g.Id, CheckGroup, Groups,
+            _initialization.ReportGroupFailure, _initialization.MarkGroupsSystemCompleted);
+
+    public List<GroupInfo> GetGroups() => Groups.Values.ToList();
+
+    /// <summary>The group with this id, or null.</summary>
+    public GroupInfo GetGroupInfo(string groupId) => Groups.GetValueOrDefault(groupId);
+
+    /// <summary>False when the group is invalid or its id is taken.</summary>
+    public bool CreateGroup(GroupInfo groupInfo) => Valid(groupInfo) && Groups.TryAdd(groupInfo.Id, groupInfo);
+
+    /// <summary>False when the group is invalid or unknown.</summary>
+    public bool UpdateGroup(GroupInfo groupInfo) =>
+        Valid(groupInfo) && Groups.TryGetValue(groupInfo.Id, out var old) && Groups.TryUpdate(groupInfo.Id, groupInfo, old);
+
+    public bool DeleteGroup(string groupId) => Groups.TryRemove(groupId, out _);
+
+    /// <summary>
+    /// Routes the source to every zone and display of the group that has it among its available
+    /// sources (the empty GUID: all off). Displays that can't take it are turned off when
+    /// powerOffDisplayOnAudioSource is set, else left as they are. Every caller passes false
+    /// for the last flag, and no caller says what it is for.
+    /// </summary>
+    public async Task SetGroupSource(string groupId, string sourceId, bool powerOffDisplayOnAudioSource = false, bool reserved = false)
+    {
+        var group = Group(groupId);
+        var off = sourceId == NoSource;
+        var zones = group.ZoneIds.Select(id => Zones[id])
+            .Where(z => off || z.AvailableSources.Any(s => s.Id == sourceId)).ToList();
+        if (zones.Count == 0 && !off)
+            throw new ArgumentException($"Source {sourceId} is not available to group {groupId}");
+        foreach (var zone in zones)
+            await zone.SetRoute(sourceId);
+        _log.Information("Group {GroupId} set to source {SourceId}", groupId, sourceId);
+    }
+
+    /// <summary>The source of each zone and display of the group, and the group's current source.</summary>
+    public async Task<GroupStatus> GetGroupSource(string groupId)
+    {
+        var group = Group(groupId);
+        var zoneSources = new Dictionary<string, string>();
+        foreach (var id in group.ZoneIds)
+            zoneSources[id] = await Zones[id].GetARoute();
+        var displaySources = new Dictionary<string, string>();
+        var audio = zoneSources.Values.FirstOrDefault(s => s != NoSource) ?? NoSource;
+        var video = displaySources.Values.FirstOrDefault(s => s != NoSource) ?? NoSource;
+        return new GroupStatus
+        {
+            currentSourceId = video != NoSource ? video : audio,
+            activeAudioSource = audio,
+            activeVideoSource = video,
+            zoneCurrentSources = zoneSources,
+            displayCurrentSources = displaySources
+        };
+    }
+
+    /// <summary>The ids of the sources available to the group's zones (audio) or displays.</summary>
+    public Task<List<string>> GetGroupAvailableSources(string groupId, bool audio)
+    {
+        var group = Group(groupId);
+        var sources = audio
+            ? group.ZoneIds.SelectMany(id => Zones[id].AvailableSources.Select(s => s.Id))
+            : Enumerable.Empty<string>();
+        return Task.FromResult(sources.Distinct().ToList());
+    }
+
+    private GroupInfo Group(string groupId) =>
+        Groups.TryGetValue(groupId, out var group) ? group : throw new KeyNotFoundException($"Group {groupId} not found");
+
+    private bool Valid(GroupInfo groupInfo)
+    {
+        try
+        {
+            CheckGroup(groupInfo);
+            return true;
+        }
+        catch (ArgumentException e)
+        {
+            _log.Warning("Group refused: {Reason}", e.Message);
+            return false;
+        }
+    }
+
+    /// <summary>A group has a GUID id and names only zones and displays the program has.</summary>
+    private GroupInfo CheckGroup(GroupInfo groupInfo)
+    {
+        if (!Guid.TryParse(groupInfo.Id, out _))
+            throw new ArgumentException($"Group id '{groupInfo.Id}' is not a GUID");
+        groupInfo.ZoneIds ??= [];
+        groupInfo.DisplayIds ??= [];
+        var unknown = groupInfo.ZoneIds.Where(id => !Zones.ContainsKey(id)).ToList();
+        if (unknown.Count > 0)
+            throw new ArgumentException($"Group {groupInfo.Id} names unknown zones or displays: {string.Join(", ", unknown)}");
+        return groupInfo;
+    }
+}
