@@ -50,6 +50,7 @@ public class SystemConfig : ISystemConfig
             var siteConfig = JsonConvert.DeserializeObject<ConfigFile.VirtualRgpConfigModel>(File.ReadAllText(siteConfigPath));
 
             ProgramHelpers.Program = new SystemProgram(_host.Services.GetRequiredService<ISystemInitializationService>());
+            ProgramHelpers.Program.Persistence = new Database.FileStatePersistence(Path.Combine(AppContext.BaseDirectory, settings["DataFolder"] ?? "data"));
             SourceFile = new ConfigFile.SourceMainConfig { Sources = siteConfig.Sources };
             ProgramHelpers.Program.UpdateMainSources += ProgramOnUpdateMainSources;
             ProgramHelpers.Program.Build(siteConfig);

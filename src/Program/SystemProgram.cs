@@ -27,6 +27,9 @@ public partial class SystemProgram
         BuildDevices(config);
         BuildAudio(config);
         BuildLightsAndShades(config);
+        BuildAreaState();
+        BuildMixers(config);
+        BuildVideo(config);
         BuildSources();
         BuildGroups(config);
     }

@@ -52,6 +52,9 @@ public class Startup
         services.AddSingleton<IZoneAudioService, ZoneAudioService>();
         services.AddSingleton<ILightingService, LightingService>();
         services.AddSingleton<IShadesService, ShadesService>();
+        services.AddSingleton<IMixerService, MixerService>();
+        services.AddSingleton<IRoomCombineService, RoomCombineService>();
+        services.AddSingleton<IZoneVideoService, ZoneVideoService>();
         services.AddSingleton<ISourceControlService, SourceControlService>();
         services.AddSingleton<ISourceInfoService, SourceInfoService>();
         services.AddSingleton<IGroupsService, GroupsService>();
@@ -71,6 +74,11 @@ public class Startup
             endpoints.MapHub<AudioShow>("/" + nameof(AudioShow));
             endpoints.MapHub<Lights.LightsControl>("/" + nameof(Lights.LightsControl));
             endpoints.MapHub<Shades.ShadesControl>("/" + nameof(Shades.ShadesControl));
+            endpoints.MapHub<Mixer.MixerControl>("/" + nameof(Mixer.MixerControl));
+            endpoints.MapHub<Microphone.MicController>("/" + nameof(Microphone.MicController));
+            endpoints.MapHub<RoomCombine.RoomCombine>("/" + nameof(RoomCombine.RoomCombine));
+            endpoints.MapHub<ZoneVideo>("/" + nameof(ZoneVideo));
+            endpoints.MapHub<ZoneAudioVideo>("/" + nameof(ZoneAudioVideo));
             endpoints.MapHub<SourceControl.SourceControl>("/" + nameof(SourceControl.SourceControl));
             endpoints.MapHub<SourceControl.SourceInfo>("/" + nameof(SourceControl.SourceInfo));
             endpoints.MapHub<Groups.GroupsControl>("/" + nameof(Groups.GroupsControl));
