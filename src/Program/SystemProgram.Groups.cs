@@ -45,10 +45,14 @@ public partial class SystemProgram
         var off = sourceId == NoSource;
         var zones = group.ZoneIds.Select(id => Zones[id])
             .Where(z => off || z.AvailableSources.Any(s => s.Id == sourceId)).ToList();
-        if (zones.Count == 0 && !off)
+        var displays = group.DisplayIds.Select(id => Displays[id]).ToList();
+        var video = displays.Where(d => off || d.AvailableSources.Any(s => s.Id == sourceId)).ToList();
+        if (zones.Count == 0 && video.Count == 0 && !off)
             throw new ArgumentException($"Source {sourceId} is not available to group {groupId}");
         foreach (var zone in zones)
             await zone.SetRoute(sourceId);
+        foreach (var display in displays.Where(d => video.Contains(d) || powerOffDisplayOnAudioSource))
+            SetDisplaySource(display.Id, video.Contains(display) ? sourceId : NoSource);
         _log.Information("Group {GroupId} set to source {SourceId}", groupId, sourceId);
     }
 
@@ -59,7 +63,7 @@ public partial class SystemProgram
         var zoneSources = new Dictionary<string, string>();
         foreach (var id in group.ZoneIds)
             zoneSources[id] = await Zones[id].GetARoute();
-        var displaySources = new Dictionary<string, string>();
+        var displaySources = group.DisplayIds.ToDictionary(id => id, id => (string)GetDisplaySource(id));
         var audio = zoneSources.Values.FirstOrDefault(s => s != NoSource) ?? NoSource;
         var video = displaySources.Values.FirstOrDefault(s => s != NoSource) ?? NoSource;
         return new GroupStatus
@@ -78,7 +82,7 @@ public partial class SystemProgram
         var group = Group(groupId);
         var sources = audio
             ? group.ZoneIds.SelectMany(id => Zones[id].AvailableSources.Select(s => s.Id))
-            : Enumerable.Empty<string>();
+            : group.DisplayIds.SelectMany(id => Displays[id].AvailableSources.Select(s => s.Id));
         return Task.FromResult(sources.Distinct().ToList());
     }
 
@@ -106,7 +110,8 @@ public partial class SystemProgram
             throw new ArgumentException($"Group id '{groupInfo.Id}' is not a GUID");
         groupInfo.ZoneIds ??= [];
         groupInfo.DisplayIds ??= [];
-        var unknown = groupInfo.ZoneIds.Where(id => !Zones.ContainsKey(id)).ToList();
+        var unknown = groupInfo.ZoneIds.Where(id => !Zones.ContainsKey(id))
+            .Concat(groupInfo.DisplayIds.Where(id => !Displays.ContainsKey(id))).ToList();
         if (unknown.Count > 0)
             throw new ArgumentException($"Group {groupInfo.Id} names unknown zones or displays: {string.Join(", ", unknown)}");
         return groupInfo;

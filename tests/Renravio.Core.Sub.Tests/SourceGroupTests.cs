@@ -17,6 +17,7 @@ public class SourceGroupTests(ProgramFixture program)
     private const string UnknownSource = "10000000-0000-4000-8000-000000000099";
     private const string Zone1 = "10000000-0000-4000-8000-000000000011";
     private const string Zone2 = "10000000-0000-4000-8000-000000000012";
+    private const string Display = "10000000-0000-4000-8000-000000000041";
     private const string Group = "10000000-0000-4000-8000-000000000021";
     private const string NewGroup = "10000000-0000-4000-8000-000000000022";
     private const string UnknownGroup = "10000000-0000-4000-8000-000000000029";
@@ -138,12 +139,13 @@ public class SourceGroupTests(ProgramFixture program)
     }
 
     [Fact]
-    public async Task AGroupNamingAnUnknownZoneOrANonGuidIdIsRefused()
+    public async Task AGroupNamingAnUnknownZoneOrDisplayOrANonGuidIdIsRefused()
     {
         await using var hub = await program.Connect("GroupsControl");
 
         var unknownZone = new GroupInfo { Id = NewGroup, ZoneIds = ["10000000-0000-4000-8000-000000000019"] };
         Assert.Equal("Error", (await Call(hub, "CreateGroup", unknownZone)).Status);
+        Assert.Equal("Error", (await Call(hub, "CreateGroup", new GroupInfo { Id = NewGroup, DisplayIds = [Zone1] })).Status);
         Assert.Equal("Error", (await Call(hub, "CreateGroup", new GroupInfo { Id = "kitchen", ZoneIds = [Zone1] })).Status);
         Assert.Equal("Error", (await Call(hub, "UpdateGroup", new GroupInfo { Id = Group, ZoneIds = ["10000000-0000-4000-8000-000000000019"] })).Status);
         Assert.Equal(2, At(await Call(hub, "GetGroup", Group), 0).GetProperty("zoneIds").GetArrayLength());
@@ -155,24 +157,32 @@ public class SourceGroupTests(ProgramFixture program)
         await using var hub = await program.Connect("GroupsControl");
 
         var available = await Call(hub, "GetAvailableSources", Group);
-        Assert.Empty(At(available, 0).EnumerateArray());
+        Assert.Equal(new[] { Controllable }, At(available, 0).EnumerateArray().Select(s => s.GetString()));
         Assert.Equal(new[] { Controllable, Fixed }, At(available, 1).EnumerateArray().Select(s => s.GetString()));
 
         Assert.Equal("Success", (await Call(hub, "SetSource", Group, Controllable, false)).Status);
         var status = At(await Call(hub, "GetSource", Group), 0);
         Assert.Equal(Controllable, status.GetProperty("currentSourceId").GetString());
         Assert.Equal(Controllable, status.GetProperty("zoneCurrentSources").GetProperty(Zone2).GetString());
+        Assert.Equal(Controllable, status.GetProperty("displayCurrentSources").GetProperty(Display).GetString());
 
-        // A source that only some zones have goes to those; the others keep theirs.
+        // An audio source goes to the zones that have it; the others keep theirs, and so does the
+        // display unless it is to be turned off.
         await Call(hub, "SetSource", Group, Fixed, false);
         status = At(await Call(hub, "GetSource", Group), 0);
         Assert.Equal(Fixed, status.GetProperty("zoneCurrentSources").GetProperty(Zone1).GetString());
         Assert.Equal(Controllable, status.GetProperty("zoneCurrentSources").GetProperty(Zone2).GetString());
+        Assert.Equal(Controllable, status.GetProperty("activeVideoSource").GetString());
+        await Call(hub, "SetSource", Group, Fixed, true);
+        status = At(await Call(hub, "GetSource", Group), 0);
+        Assert.Equal(Off, status.GetProperty("displayCurrentSources").GetProperty(Display).GetString());
+        Assert.Equal(Fixed, status.GetProperty("currentSourceId").GetString());
 
         Assert.Equal("Success", (await Call(hub, "SetSource", Group, Off, false)).Status);
         status = At(await Call(hub, "GetSource", Group), 0);
         Assert.Equal(Off, status.GetProperty("currentSourceId").GetString());
         Assert.All(status.GetProperty("zoneCurrentSources").EnumerateObject(), z => Assert.Equal(Off, z.Value.GetString()));
+        Assert.Equal(Off, status.GetProperty("activeVideoSource").GetString());
 
         Assert.Equal("Error", (await Call(hub, "SetSource", Group, UnknownSource, false)).Status);
         Assert.Equal("Error", (await Call(hub, "SetSource", UnknownGroup, Controllable, false)).Status);
