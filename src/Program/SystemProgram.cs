@@ -14,7 +14,6 @@ public partial class SystemProgram
 {
     private readonly ILogger _log = Log.ForContext<SystemProgram>();
     private readonly ISystemInitializationService _initialization;
-    private SourceMainConfig _mainSourceConfig;
 
     public SystemProgram(ISystemInitializationService initialization)
     {
@@ -31,6 +30,8 @@ public partial class SystemProgram
         BuildAreaState();
         BuildMixers(config);
         BuildVideo(config);
+        BuildSources();
+        BuildGroups(config);
     }
 
     /// <summary>
@@ -58,11 +59,6 @@ public partial class SystemProgram
             }
         }
         mark(success);
-    }
-
-    public void UpdateMainSourceConfig(SourceMainConfig config)
-    {
-        _mainSourceConfig = config;
     }
 
     public Dictionary<string, ClimateZoneInfo> ClimateZones { get; } = new();
