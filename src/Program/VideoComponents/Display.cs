@@ -22,13 +22,12 @@ public class Display
 
     private readonly ILogger _log = Log.ForContext<Display>();
     private readonly VideoControl _config;
-    private readonly object _lock = new();
     private string _route = Off;
     private bool _videoMute;
     private int _volume;
     private bool _muted;
     private int _brightness = 50;
-    private CancellationTokenSource _button;
+    private readonly HeldButton _button = new();
 
     public Display(VideoControl config)
     {
@@ -104,10 +103,10 @@ public class Display
     public int DisplayVolumeGet() => _volume;
 
     /// <summary>While pressed, steps the volume up until 100; released, stops.</summary>
-    public bool DisplayVolumeUpTrigger(bool state) => Button(state, VolumeStep);
+    public bool DisplayVolumeUpTrigger(bool state) => _button.Press(state, () => DisplayVolumeSet(_volume + VolumeStep), ButtonInterval);
 
     /// <summary>While pressed, steps the volume down until 0; released, stops.</summary>
-    public bool DisplayVolumeDnTrigger(bool state) => Button(state, -VolumeStep);
+    public bool DisplayVolumeDnTrigger(bool state) => _button.Press(state, () => DisplayVolumeSet(_volume - VolumeStep), ButtonInterval);
 
     /// <summary>Toggles the mute and answers the new state.</summary>
     public bool DisplayVolumeMuteTrigger() => _muted = !_muted;
@@ -175,35 +174,5 @@ public class Display
         if (relay?.RelayId == null || !ProgramHelpers.Program.Relays.TryGetValue(relay.RelayId, out var found))
             throw new InvalidOperationException($"Relay {relay?.RelayId} not found");
         return found;
-    }
-
-    private bool Button(bool pressed, int step)
-    {
-        CancellationTokenSource button;
-        lock (_lock)
-        {
-            _button?.Cancel();
-            _button = null;
-            if (!pressed)
-                return false;
-            button = _button = new CancellationTokenSource();
-        }
-        _ = StepWhilePressed(step, button.Token);
-        return true;
-    }
-
-    private async Task StepWhilePressed(int step, CancellationToken token)
-    {
-        try
-        {
-            while (!token.IsCancellationRequested)
-            {
-                DisplayVolumeSet(_volume + step);
-                await Task.Delay(ButtonInterval, token);
-            }
-        }
-        catch (OperationCanceledException)
-        {
-        }
     }
 }

@@ -28,7 +28,7 @@ public partial class AudioZone
     private bool _muted;
     private string _route = Off;
     private CancellationTokenSource _ramp;
-    private CancellationTokenSource _button;
+    private readonly HeldButton _button = new();
 
     public AudioZone(ZoneConfig config)
     {
@@ -153,41 +153,16 @@ public partial class AudioZone
         SetFollowers(SourceOnInput(input, stereo)?.Id ?? Off);
 
     /// <summary>While pressed, steps the level up until the max volume; released, stops.</summary>
-    public bool VolumeUpTrigger(bool state) => Button(state, ButtonStep);
+    public bool VolumeUpTrigger(bool state) => _button.Press(state, () => StepLevel(ButtonStep), ButtonInterval);
 
     /// <summary>While pressed, steps the level down until 0; released, stops.</summary>
-    public bool VolumeDnTrigger(bool state) => Button(state, -ButtonStep);
+    public bool VolumeDnTrigger(bool state) => _button.Press(state, () => StepLevel(-ButtonStep), ButtonInterval);
 
-    private bool Button(bool pressed, int step)
+    private void StepLevel(int step)
     {
-        CancellationTokenSource button;
-        lock (_lock)
-        {
-            _button?.Cancel();
-            _button = null;
-            if (!pressed)
-                return false;
-            button = _button = new CancellationTokenSource();
-        }
-        _ = StepWhilePressed(step, button.Token);
-        return true;
-    }
-
-    private async Task StepWhilePressed(int step, CancellationToken token)
-    {
-        try
-        {
-            while (!token.IsCancellationRequested)
-            {
-                var next = Math.Round(_level) + step;
-                if (next >= 0 && next <= Math.Min(100, MaxVolume))
-                    SetLevel(next, 0);
-                await Task.Delay(ButtonInterval, token);
-            }
-        }
-        catch (OperationCanceledException)
-        {
-        }
+        var next = Math.Round(_level) + step;
+        if (next >= 0 && next <= Math.Min(100, MaxVolume))
+            SetLevel(next, 0);
     }
 
     private void SetLevel(double target, int rampSeconds)
