@@ -53,6 +53,8 @@ public class SystemConfig : ISystemConfig
 
             ProgramHelpers.Program = new SystemProgram(_host.Services.GetRequiredService<ISystemInitializationService>());
             ProgramHelpers.Program.Persistence = new Database.FileStatePersistence(Path.Combine(AppContext.BaseDirectory, settings["DataFolder"] ?? "data"));
+            SourceFile = new ConfigFile.SourceMainConfig { Sources = siteConfig.Sources };
+            ProgramHelpers.Program.UpdateMainSources += ProgramOnUpdateMainSources;
             ProgramHelpers.Program.Build(siteConfig);
 
             _host.StartAsync().GetAwaiter().GetResult();

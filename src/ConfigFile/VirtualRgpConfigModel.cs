@@ -28,6 +28,8 @@ public class VirtualRgpConfigModel
     public List<VideoWallConfig> VideoWalls { get; set; } = new();
     /// <summary>The relay chassis: each card's relays, keyed by relay id in Program.Relays.</summary>
     public List<ChassisSettings> Chassis { get; set; } = new();
+    public List<SourceConfig> Sources { get; set; } = new();
+    public List<Helpers.GroupInfo> Groups { get; set; } = new();
 }
 
 public class ZoneConfig

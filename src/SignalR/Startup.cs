@@ -55,6 +55,9 @@ public class Startup
         services.AddSingleton<IMixerService, MixerService>();
         services.AddSingleton<IRoomCombineService, RoomCombineService>();
         services.AddSingleton<IZoneVideoService, ZoneVideoService>();
+        services.AddSingleton<ISourceControlService, SourceControlService>();
+        services.AddSingleton<ISourceInfoService, SourceInfoService>();
+        services.AddSingleton<IGroupsService, GroupsService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -76,6 +79,9 @@ public class Startup
             endpoints.MapHub<RoomCombine.RoomCombine>("/" + nameof(RoomCombine.RoomCombine));
             endpoints.MapHub<ZoneVideo>("/" + nameof(ZoneVideo));
             endpoints.MapHub<ZoneAudioVideo>("/" + nameof(ZoneAudioVideo));
+            endpoints.MapHub<SourceControl.SourceControl>("/" + nameof(SourceControl.SourceControl));
+            endpoints.MapHub<SourceControl.SourceInfo>("/" + nameof(SourceControl.SourceInfo));
+            endpoints.MapHub<Groups.GroupsControl>("/" + nameof(Groups.GroupsControl));
             endpoints.MapMetrics();
         });
     }
