@@ -12,6 +12,7 @@ namespace Renravio.Core.Sub.Program;
 /// </summary>
 public partial class SystemProgram
 {
+    private TriggerHandler _triggerHandler;
     public ScheduleService Scheduler { get; private set; }
     public string ProcessorId { get; private set; }
 
@@ -22,8 +23,16 @@ public partial class SystemProgram
         ProgramHelpers.Longitude = config.Longitude;
         if (!string.IsNullOrEmpty(config.TimeZone))
             ProgramHelpers.TimeZone = TimeZoneInfo.FindSystemTimeZoneById(config.TimeZone);
-        Scheduler = new ScheduleService(e => Task.CompletedTask, ProgramHelpers.TimeZone);
+        _triggerHandler = new TriggerHandler(this);
+        Scheduler = new ScheduleService(e => TriggerScheduleEvent(e), ProgramHelpers.TimeZone);
     }
+
+    /// <summary>
+    /// Runs the event's actions in order through the program's one TriggerHandler; a disabled
+    /// event only when overridden. Due events come here from the scheduler, not overridden.
+    /// </summary>
+    public Task TriggerScheduleEvent(ScheduleObject obj, bool overrideEnabled = false)
+        => _triggerHandler.TriggerScheduleEvent(obj, overrideEnabled);
 
     /// <summary>
     /// Fades a lighting load to a level. Parameters: load id, level (percent; the load's own units
@@ -41,7 +50,7 @@ public partial class SystemProgram
         }
         var level = Convert.ToInt32(action.Parameters[1]);
         var seconds = Convert.ToInt32(action.Parameters[2]);
-        if (action.Type.ToUpper() == "LIGHTING_LOAD_ACTUAL")
+        if (action.Type.ToUpper() == TriggerHandler.LightingLoadActualTrigger)
             load.SetLevel(level, seconds);
         else
             load.SetLevelPercent(level, seconds);

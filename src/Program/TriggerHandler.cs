@@ -1398,7 +1398,7 @@ public class TriggerHandler
                 {
                     await context.Clients.All.SendAsync("MixerInputMuteChanges", mxr.Id,
                         action.Parameters[0].Split(":")[1], action.Parameters[1],
-                        mxr.GetInputMute(Convert.ToInt32(action.Parameters[0].Split(":")[1])));
+                        await mxr.GetInputMute(Convert.ToInt32(action.Parameters[0].Split(":")[1])));
                 });
             }
             else if (Program.Zones.ContainsKey(action.Parameters[0]))
@@ -1440,7 +1440,7 @@ public class TriggerHandler
                     // is synchronous.
                     context.Clients.All.SendAsync("MixerInputGainChanged", mxr.Id,
                         action.Parameters[0].Split(":")[1], action.Parameters[1],
-                        mxr.GetGainInputPercent(Convert.ToInt32(action.Parameters[0].Split(":")[1]))).Wait();
+                        mxr.GetGainInputPercent(Convert.ToInt32(action.Parameters[0].Split(":")[1])).Result).Wait();
                 });
 
                 return;

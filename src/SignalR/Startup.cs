@@ -82,6 +82,7 @@ public class Startup
             endpoints.MapHub<SourceControl.SourceControl>("/" + nameof(SourceControl.SourceControl));
             endpoints.MapHub<SourceControl.SourceInfo>("/" + nameof(SourceControl.SourceInfo));
             endpoints.MapHub<Groups.GroupsControl>("/" + nameof(Groups.GroupsControl));
+            endpoints.MapHub<Scheduler.ScheduledEvents>("/" + nameof(Scheduler.ScheduledEvents));
             endpoints.MapMetrics();
         });
     }
