@@ -25,6 +25,7 @@ public class ScheduledEventsTests(ProgramFixture program)
     private static readonly string Area = Id("0000000001a0"), Load1 = Id("0000000001a1"), Load2 = Id("0000000001a2");
     private static readonly string Shades = Id("0000000002a0"), Sheer = Id("0000000002a1"), Drape = Id("0000000002a2");
     private static readonly string Mixer = Id("0000000000e2"), Display = Id("0000000000d1"), Wall = Id("0000000000f1");
+    private static readonly string Group = Id("0000000006a1"), Controlled = Id("0000000005c9");
     private const string Bedroom = "7a2e3d4f-1b5c-4d6e-9f0a-161718192021";
     private const string Fire = "c0000000-0000-4000-8000-000000000001", Water = "c0000000-0000-4000-8000-000000000002";
     private const string Air = "c0000000-0000-4000-8000-000000000003", Gate = "c0000000-0000-4000-8000-000000000004";
@@ -205,9 +206,12 @@ public class ScheduledEventsTests(ProgramFixture program)
     }
 
     [Fact]
-    public async Task VideoActionsRouteAndBrightenDisplaysAndDriveAVideoWall()
+    public async Task VideoActionsRouteAndBrightenDisplaysAndDriveAVideoWallAndGroupsTakeSources()
     {
         await using var hub = await program.Connect("ScheduledEvents");
+        await Run(hub, "11-group", A("AUDIO_SOURCE", Zone, Off), A("VIDEO_SOURCE", Display, Off),
+            A("AUDIO_SOURCE", Group, Source1), A("VIDEO_SOURCE", Group, Source1));
+        Assert.Equal((Source1, Source1), (await P.Zones[Zone].GetARoute(), P.Displays[Display].GetRoute()));
         await Run(hub, "11-video", A("VIDEO_SOURCE", Display, Source2), A("VIDEO_BRIGHTNESS", Display, "40"),
             A("VIDEO_BRIGHTNESS_UP", Display), A("VIDEO_BRIGHTNESS_UP", Display), A("VIDEO_BRIGHTNESS_DOWN", Display),
             A("VIDEO_WALL_POWER", Wall, "true"), A("VIDEO_WALL_PRESET", Wall, "3"), A("VIDEO_WALL_PRESET_TAKE", Wall),
@@ -221,7 +225,7 @@ public class ScheduledEventsTests(ProgramFixture program)
     }
 
     [Fact]
-    public async Task ClimateDeviceAndShowActionsAndADelay()
+    public async Task ClimateDeviceSourceAndShowActionsAndADelay()
     {
         await using var hub = await program.Connect("ScheduledEvents");
         await Run(hub, "11-climate", A("CLIMATE_MODE", Bedroom, "1"), A("CLIMATE_COOL_SETPOINT", Bedroom, "23"),
@@ -231,12 +235,16 @@ public class ScheduledEventsTests(ProgramFixture program)
 
         var watch = Stopwatch.StartNew();
         await Run(hub, "11-features", A("FIRE_FEATURE_TRIGGER", Fire, "2", "90"), A("WATER_FEATURE_TRIGGER", Water, "1", "60"),
-            A("AIR_FLOW_SYSTEM_TRIGGER", Air, "3", "0"), A("DELAY", "300"), A("DOORBELL"), A("FIRSTLOOK"));
+            A("AIR_FLOW_SYSTEM_TRIGGER", Air, "3", "0"), A("DELAY", "300"), A("DOORBELL"), A("FIRSTLOOK"),
+            A("SOURCE_CONTROL", Controlled, "DIGITAL", "3", "true"), A("SOURCE_CONTROL", Controlled, "ANALOG", "3", "65535"),
+            A("SOURCE_CONTROL", Controlled, "SERIAL", "3", "play"));
         Assert.True(watch.ElapsedMilliseconds >= 300);
         Assert.Equal((2, 2), (await P.FireFeatures[Fire].GetState(), await P.FireFeatures[Fire].GetDelayTimeRemainingMinutes()));
         Assert.Equal((1, 1), (await P.WaterFeatures[Water].GetState(), await P.WaterFeatures[Water].GetDelayTimeRemainingMinutes()));
         Assert.Equal((3, 0), (await P.AirFlowSystems[Air].GetState(), await P.AirFlowSystems[Air].GetDelayTimeRemainingMinutes()));
         Assert.True(await P.AudioShows[Doorbell].GetPlayStatus() && await P.AudioShows[FirstLook].GetPlayStatus());
+        var source = P.Sources[Controlled];
+        Assert.Equal((true, (ushort)65535, "play"), (source.GetDigital(3), source.GetAnalog(3), source.GetSerial(3)));
 
         await Run(hub, "11-features-off", A("FIREFEATURE_DELAY", Area, Fire, "5"), A("WATERFEATURE_DELAY", Area, Water, "5"),
             A("AIRFLOWSYSTEM_DELAY", Area, Air, "5"), A("ENTRYSYSTEM_DELAY", Area, Gate, "5"));
