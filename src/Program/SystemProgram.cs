@@ -27,6 +27,7 @@ public partial class SystemProgram
         BuildDevices(config);
         BuildAudio(config);
         BuildLightsAndShades(config);
+        BuildScheduler(config);
         BuildAreaState();
         BuildMixers(config);
         BuildVideo(config);
