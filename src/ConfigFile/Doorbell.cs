@@ -1,3 +1,7 @@
+using Nova.Services.MessageQueueHelpers.Models;
+using Nova.Services.MessageQueueHelpers.Services;
+using Renravio.Core.Sub.Helpers;
+using Renravio.Core.Sub.Models.Doorbell;
 using RenravioInterfaces;
 using System;
 using System.Collections.Generic;
@@ -25,9 +29,19 @@ namespace Renravio.Core.Sub.ConfigFile
         public Dictionary<string, string> Metadata { get; set; } = new();
         public Dictionary<string, string> Options { get; set; } = new();
 
+        /// <summary>
+        /// A press: tells the listeners, then publishes the ring with this doorbell's entry system
+        /// and the area's do-not-disturb state.
+        /// </summary>
         public Task HandleDoorbellPress()
         {
-            throw new NotImplementedException();
+            ButtonPressed?.Invoke(this, EventArgs.Empty);
+            return KafkaProducerService.PublishAsync(Topics.DoorbellRing, new DoorbellRingMessage
+            {
+                DoorbellId = Id,
+                EntrySystemId = EntrySystemId,
+                DndState = ProgramHelpers.Program.AreaState.InDndState
+            });
         }
     }
 }

@@ -58,6 +58,7 @@ public class Startup
         services.AddSingleton<ISourceControlService, SourceControlService>();
         services.AddSingleton<ISourceInfoService, SourceInfoService>();
         services.AddSingleton<IGroupsService, GroupsService>();
+        services.AddSingleton<ITimerService, TimerService>();
     }
 
     // Each hub is served at "/" + its class name; the metrics at /metrics.
@@ -83,6 +84,7 @@ public class Startup
             endpoints.MapHub<SourceControl.SourceInfo>("/" + nameof(SourceControl.SourceInfo));
             endpoints.MapHub<Groups.GroupsControl>("/" + nameof(Groups.GroupsControl));
             endpoints.MapHub<Scheduler.ScheduledEvents>("/" + nameof(Scheduler.ScheduledEvents));
+            endpoints.MapHub<Timers.TimerControl>("/" + nameof(Timers.TimerControl));
             endpoints.MapMetrics();
         });
     }

@@ -9,6 +9,7 @@ namespace Nova.Services.MessageQueueHelpers.Models
     public static class Topics
     {
         public const string AudioRequest = "audio-request";
+        public const string DoorbellRing = "doorbell-ring";
     }
 }
 

@@ -1,3 +1,4 @@
+using Nova.Services.MessageQueueHelpers;
 
 namespace Renravio.Core.Sub.Models.Doorbell;
 
