@@ -22,7 +22,6 @@ namespace Renravio.Core.Sub.ConfigFile
 
 
         private readonly TimedFeature _feature;
-        internal TimeProvider Clock { get => _feature.Clock; set => _feature.Clock = value; }
 
         public AirFlowSystem()
         {

@@ -21,7 +21,7 @@ public static class ProgramHelpers
 
     /// <summary>
     /// Builds the log text and the front-end reply for a failure. Every id that is not empty is
-    /// named in both.
+    /// listed in both.
     /// </summary>
     public static ErrorMessageContainer CreateErrorMessage(ErrorMessageType type, string s, Exception e,
         string path = "", string request = "", string ipAddress = "", string headers = "", string id = "",
@@ -29,14 +29,11 @@ public static class ProgramHelpers
         string loadid = "", string presetId = "", string relayid = "", string updateID = "",
         string fireFeatureId = "", string combineid = "")
     {
-        var ids = new (string Name, string Value)[]
+        var ids = new[]
         {
-            (nameof(path), path), (nameof(request), request), (nameof(ipAddress), ipAddress),
-            (nameof(headers), headers), (nameof(id), id), (nameof(mixer), mixer), (nameof(sourceId), sourceId),
-            (nameof(groupId), groupId), (nameof(wallid), wallid), (nameof(zoneid), zoneid),
-            (nameof(loadid), loadid), (nameof(presetId), presetId), (nameof(relayid), relayid),
-            (nameof(updateID), updateID), (nameof(fireFeatureId), fireFeatureId), (nameof(combineid), combineid)
-        }.Where(x => !string.IsNullOrEmpty(x.Value)).Select(x => $"{x.Name}: {x.Value}").ToList();
+            path, request, ipAddress, headers, id, mixer, sourceId, groupId, wallid, zoneid, loadid, presetId,
+            relayid, updateID, fireFeatureId, combineid
+        }.Where(v => !string.IsNullOrEmpty(v)).ToList();
 
         var text = $"{type} error in {s}: {e?.Message}";
         if (ids.Count > 0)

@@ -18,7 +18,6 @@ namespace Renravio.Core.Sub.Program
         public int CoolSetPoint { get; set; }
         public int HeatSetPoint { get; set; }
         public int AutoSetPoint { get; set; }
-        private readonly object _sync = new();
 
         public ClimateZoneInfo(ClimateConfig config)
         {
@@ -36,13 +35,10 @@ namespace Renravio.Core.Sub.Program
         /// </summary>
         public Task Update(ClimateZoneDto data)
         {
-            lock (_sync)
-            {
-                Mode = data.Mode ?? Mode;
-                CoolSetPoint = data.CoolSetPoint ?? CoolSetPoint;
-                HeatSetPoint = data.HeatSetPoint ?? HeatSetPoint;
-                AutoSetPoint = data.AutoSetPoint ?? AutoSetPoint;
-            }
+            Mode = data.Mode ?? Mode;
+            CoolSetPoint = data.CoolSetPoint ?? CoolSetPoint;
+            HeatSetPoint = data.HeatSetPoint ?? HeatSetPoint;
+            AutoSetPoint = data.AutoSetPoint ?? AutoSetPoint;
             Log.ForContext<ClimateZoneInfo>().Information("Climate zone {Id} updated with {@Data}", Id, data);
             return Task.CompletedTask;
         }

@@ -16,7 +16,7 @@ public partial class SystemProgram
     public ConcurrentDictionary<string, GroupInfo> Groups { get; } = new();
 
     private void BuildGroups(VirtualRgpConfigModel config) =>
-        BuildPart(config.Groups, g => g.Id, CheckGroup, Groups,
+        BuildPart(config.Groups, g => g.Id, WithMemberLists, Groups,
             _initialization.ReportGroupFailure, _initialization.MarkGroupsSystemCompleted);
 
     public List<GroupInfo> GetGroups() => Groups.Values.ToList();
@@ -24,12 +24,17 @@ public partial class SystemProgram
     /// <summary>The group with this id, or null.</summary>
     public GroupInfo GetGroupInfo(string groupId) => Groups.GetValueOrDefault(groupId);
 
-    /// <summary>False when the group is invalid or its id is taken.</summary>
-    public bool CreateGroup(GroupInfo groupInfo) => Valid(groupInfo) && Groups.TryAdd(groupInfo.Id, groupInfo);
+    /// <summary>False when the group's id is taken.</summary>
+    public bool CreateGroup(GroupInfo groupInfo) => Groups.TryAdd(groupInfo.Id, WithMemberLists(groupInfo));
 
-    /// <summary>False when the group is invalid or unknown.</summary>
-    public bool UpdateGroup(GroupInfo groupInfo) =>
-        Valid(groupInfo) && Groups.TryGetValue(groupInfo.Id, out var old) && Groups.TryUpdate(groupInfo.Id, groupInfo, old);
+    /// <summary>False when the group is unknown.</summary>
+    public bool UpdateGroup(GroupInfo groupInfo)
+    {
+        if (!Groups.ContainsKey(groupInfo.Id))
+            return false;
+        Groups[groupInfo.Id] = WithMemberLists(groupInfo);
+        return true;
+    }
 
     public bool DeleteGroup(string groupId) => Groups.TryRemove(groupId, out _);
 
@@ -89,31 +94,11 @@ public partial class SystemProgram
     private GroupInfo Group(string groupId) =>
         Groups.TryGetValue(groupId, out var group) ? group : throw new KeyNotFoundException($"Group {groupId} not found");
 
-    private bool Valid(GroupInfo groupInfo)
+    /// <summary>A group without zones or displays has empty lists of them.</summary>
+    private static GroupInfo WithMemberLists(GroupInfo groupInfo)
     {
-        try
-        {
-            CheckGroup(groupInfo);
-            return true;
-        }
-        catch (ArgumentException e)
-        {
-            _log.Warning("Group refused: {Reason}", e.Message);
-            return false;
-        }
-    }
-
-    /// <summary>A group has a GUID id and names only zones and displays the program has.</summary>
-    private GroupInfo CheckGroup(GroupInfo groupInfo)
-    {
-        if (!Guid.TryParse(groupInfo.Id, out _))
-            throw new ArgumentException($"Group id '{groupInfo.Id}' is not a GUID");
         groupInfo.ZoneIds ??= [];
         groupInfo.DisplayIds ??= [];
-        var unknown = groupInfo.ZoneIds.Where(id => !Zones.ContainsKey(id))
-            .Concat(groupInfo.DisplayIds.Where(id => !Displays.ContainsKey(id))).ToList();
-        if (unknown.Count > 0)
-            throw new ArgumentException($"Group {groupInfo.Id} names unknown zones or displays: {string.Join(", ", unknown)}");
         return groupInfo;
     }
 }

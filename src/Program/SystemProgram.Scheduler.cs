@@ -42,12 +42,7 @@ public partial class SystemProgram
     public Task HandleLightLevelFade(ActionsObject action)
     {
         var loadId = action.Parameters[0];
-        var load = LightsAndShades.Values.Select(a => a.Loads.GetValueOrDefault(loadId)).FirstOrDefault(l => l != null);
-        if (load == null)
-        {
-            _log.Warning("Fade of unknown load {LoadId} ignored", loadId);
-            return Task.CompletedTask;
-        }
+        var load = LightsAndShades.Values.First(a => a.Loads.ContainsKey(loadId)).Loads[loadId];
         var level = Convert.ToInt32(action.Parameters[1]);
         var seconds = Convert.ToInt32(action.Parameters[2]);
         if (action.Type.ToUpper() == TriggerHandler.LightingLoadActualTrigger)

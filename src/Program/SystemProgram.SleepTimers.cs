@@ -1,3 +1,4 @@
+using Renravio.Core.Sub.Helpers;
 using RenravioInterfaces;
 
 namespace Renravio.Core.Sub.Program;
@@ -10,19 +11,16 @@ namespace Renravio.Core.Sub.Program;
 /// </summary>
 public partial class SystemProgram
 {
-    private readonly Dictionary<string, long> _sleepTimersDueAt = new();
-
     private static string SleepTimerEventId(string groupId) => "sleeptimer-" + groupId;
 
     public void AddUdsSleepTimer(string groupId, int timeoutMinutes, bool custom)
     {
-        var dueAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + timeoutMinutes * 60L;
         Scheduler.AddSheduleEvent(new ScheduleObject
         {
             Id = SleepTimerEventId(groupId),
             Name = "Sleep timer " + groupId,
             Enabled = true,
-            StartAt = dueAt,
+            StartAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + timeoutMinutes * 60L,
             Actions =
             [
                 new ActionsObject
@@ -32,26 +30,22 @@ public partial class SystemProgram
                 }
             ]
         }).GetAwaiter().GetResult();
-        lock (_sleepTimersDueAt)
-            _sleepTimersDueAt[groupId] = dueAt;
         _log.Information("Sleep timer of group {GroupId} set to {Minutes} minutes", groupId, timeoutMinutes);
     }
 
     public void DeleteUdsSleepTimer(string groupId)
     {
-        lock (_sleepTimersDueAt)
-            if (!_sleepTimersDueAt.Remove(groupId))
-                return;
-        Scheduler.RemoveScheduleEvent(new ScheduleObject { Id = SleepTimerEventId(groupId) }).GetAwaiter().GetResult();
+        var timer = ProgramHelpers.GetScheduleEventById(SleepTimerEventId(groupId)).GetAwaiter().GetResult();
+        if (timer == null)
+            return;
+        Scheduler.RemoveScheduleEvent(timer).GetAwaiter().GetResult();
         _log.Information("Sleep timer of group {GroupId} cancelled", groupId);
     }
 
     /// <summary>The seconds left on the group's sleep timer; 0 when none is armed or it has run out.</summary>
     public float GetUdsSleepTimerInfo(string groupId)
     {
-        lock (_sleepTimersDueAt)
-            return _sleepTimersDueAt.TryGetValue(groupId, out var dueAt)
-                ? Math.Max(0, (dueAt * 1000 - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 1000f)
-                : 0;
+        var timer = ProgramHelpers.GetScheduleEventById(SleepTimerEventId(groupId)).GetAwaiter().GetResult();
+        return timer == null ? 0 : Math.Max(0, timer.StartAt - DateTimeOffset.UtcNow.ToUnixTimeSeconds());
     }
 }

@@ -15,10 +15,10 @@ public partial class SystemProgram
 
     private void BuildVideo(VirtualRgpConfigModel config)
     {
-        var relays = (config.Chassis ?? new()).SelectMany(c => c.Cards ?? new()).SelectMany(c => c.Relays ?? new());
+        var relays = config.Chassis.SelectMany(c => c.Cards ?? new()).SelectMany(c => c.Relays ?? new());
         BuildPart(relays, r => r.Id, r => new Relay(r), Relays,
             _initialization.ReportRelayFailure, _initialization.MarkRelaySystemCompleted);
-        var displays = (config.Zones ?? new()).SelectMany(z => z.Video ?? new());
+        var displays = config.Zones.SelectMany(z => z.Video ?? new());
         BuildPart(displays, d => d.Id, d => new Display(d), Displays,
             _initialization.ReportVideoZoneFailure, _initialization.MarkVideoSystemCompleted);
         BuildPart(config.VideoWalls, w => w.Id, w => new VideoWall(w), VideoWalls,

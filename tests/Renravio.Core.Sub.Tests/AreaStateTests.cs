@@ -13,7 +13,7 @@ namespace Renravio.Core.Sub.Tests;
 /// do-not-disturb state.
 /// </summary>
 [Collection("program")]
-public class AreaStateTests(ProgramFixture program)
+public class AreaStateTests
 {
     [Fact]
     public void FlagsRaiseOnlyOnChangeAndARestartRestoresThem()

@@ -71,7 +71,7 @@ public class ClimateDeviceTests(ProgramFixture program)
         await using var hub = await program.Connect("DeviceControl");
 
         var all = await hub.InvokeAsync<CwsResponse>("GetDevices");
-        Assert.Equal(4, all.Message!.Count);
+        Assert.Equal(5, all.Message!.Count);
         Assert.Contains(all.Message, d => d.ToString()!.Contains(Gate));
 
         var update = await hub.InvokeAsync<CwsResponse>("UpdateDevice", new { Id = Fire, Name = "Big Fire Pit" });

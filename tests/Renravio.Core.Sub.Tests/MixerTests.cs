@@ -3,6 +3,8 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Renravio.Core.Sub.Helpers;
 using Renravio.Core.Sub.Models;
 
+using static Renravio.Core.Sub.Tests.ProgramFixture;
+
 namespace Renravio.Core.Sub.Tests;
 
 /// <summary>
@@ -24,8 +26,6 @@ public class MixerTests(ProgramFixture program)
     private const string Unknown = "88000000-0000-4000-8000-000000000199";
     private const string Mono = "5c000000-0000-4000-8000-000000000002";
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);
-
-    private static JsonElement At(CwsResponse response, int index = 0) => (JsonElement)response.Message![index]!;
 
     private static Task<CwsResponse> Call(HubConnection hub, string method, params object[] args) =>
         hub.InvokeCoreAsync<CwsResponse>(method, args);

@@ -1,7 +1,9 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.SignalR.Client;
+using Renravio.Core.Sub.Helpers;
 using Renravio.Core.Sub;
 using RenravioInterfaces;
 using Serilog;
@@ -22,11 +24,7 @@ public sealed class ProgramFixture : IDisposable, ILogEventSink
 
     public ProgramFixture()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        BaseUrl = $"http://127.0.0.1:{port}";
+        BaseUrl = $"http://127.0.0.1:{FreePort()}";
         Environment.SetEnvironmentVariable("ASPNETCORE_URLS", BaseUrl);
         Environment.SetEnvironmentVariable("SiteConfig", Path.Combine(AppContext.BaseDirectory, "test-site.json"));
         Environment.SetEnvironmentVariable("DataFolder", Directory.CreateTempSubdirectory("sub-program-").FullName);
@@ -34,6 +32,27 @@ public sealed class ProgramFixture : IDisposable, ILogEventSink
         _ = new SystemConfig(_events, new TestInformation());
         Log.Logger = new LoggerConfiguration().MinimumLevel.Debug().Enrich.FromLogContext().WriteTo.Sink(this).CreateLogger();
     }
+
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    /// <summary>The reply's message entry as JSON.</summary>
+    public static JsonElement At(CwsResponse response, int index = 0) => (JsonElement)response.Message![index]!;
+
+    /// <summary>Waits until the condition holds; fails after the given seconds.</summary>
+    public static async Task Until(Func<Task<bool>> condition, int seconds = 10)
+    {
+        for (var end = DateTime.UtcNow.AddSeconds(seconds); !await condition(); await Task.Delay(50))
+            Assert.True(DateTime.UtcNow < end, "condition not met in time");
+    }
+
+    public static Task Until(Func<bool> condition, int seconds = 10) => Until(() => Task.FromResult(condition()), seconds);
 
     public void Emit(LogEvent logEvent)
     {

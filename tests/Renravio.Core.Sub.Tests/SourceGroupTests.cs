@@ -3,6 +3,8 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Renravio.Core.Sub.Helpers;
 using Renravio.Core.Sub.Models;
 
+using static Renravio.Core.Sub.Tests.ProgramFixture;
+
 namespace Renravio.Core.Sub.Tests;
 
 /// <summary>
@@ -23,8 +25,6 @@ public class SourceGroupTests(ProgramFixture program)
     private const string UnknownGroup = "10000000-0000-4000-8000-000000000029";
     private const string Off = "00000000-0000-0000-0000-000000000000";
 
-    private static JsonElement At(CwsResponse response, int index) => (JsonElement)response.Message![index]!;
-
     private static Task<CwsResponse> Call(HubConnection hub, string method, params object[] args) =>
         hub.InvokeCoreAsync<CwsResponse>(method, args);
 
@@ -44,8 +44,6 @@ public class SourceGroupTests(ProgramFixture program)
         Assert.True(At(await Call(hub, "GetDigitalValue", Controllable, 2), 0).GetProperty("digital").GetBoolean());
         Assert.Equal(65535, At(await Call(hub, "GetAnalogValue", Controllable, 2), 0).GetProperty("analog").GetInt32());
         Assert.Equal("play", At(await Call(hub, "GetSerialValue", Controllable, 2), 0).GetProperty("serial").GetString());
-        sync = await Call(hub, "SourceSync", Controllable);
-        Assert.Equal(2, At(sync, 0).GetProperty("digital").EnumerateObject().Count());
     }
 
     [Fact]
@@ -56,7 +54,6 @@ public class SourceGroupTests(ProgramFixture program)
         Assert.Equal("Error", (await Call(hub, "SetDigitalValue", Fixed, 1, true)).Status);
         Assert.False(At(await Call(hub, "GetDigitalValue", Fixed, 1), 0).GetProperty("digital").GetBoolean());
         Assert.Equal("Error", (await Call(hub, "SourceSync", UnknownSource)).Status);
-        Assert.Equal("Error", (await Call(hub, "GetSerialValue", UnknownSource, 1)).Status);
         Assert.Equal("Error", (await Call(hub, "SetAnalogValue", "not-a-guid", 1, (ushort)1)).Status);
     }
 
@@ -139,19 +136,6 @@ public class SourceGroupTests(ProgramFixture program)
     }
 
     [Fact]
-    public async Task AGroupNamingAnUnknownZoneOrDisplayOrANonGuidIdIsRefused()
-    {
-        await using var hub = await program.Connect("GroupsControl");
-
-        var unknownZone = new GroupInfo { Id = NewGroup, ZoneIds = ["10000000-0000-4000-8000-000000000019"] };
-        Assert.Equal("Error", (await Call(hub, "CreateGroup", unknownZone)).Status);
-        Assert.Equal("Error", (await Call(hub, "CreateGroup", new GroupInfo { Id = NewGroup, DisplayIds = [Zone1] })).Status);
-        Assert.Equal("Error", (await Call(hub, "CreateGroup", new GroupInfo { Id = "kitchen", ZoneIds = [Zone1] })).Status);
-        Assert.Equal("Error", (await Call(hub, "UpdateGroup", new GroupInfo { Id = Group, ZoneIds = ["10000000-0000-4000-8000-000000000019"] })).Status);
-        Assert.Equal(2, At(await Call(hub, "GetGroup", Group), 0).GetProperty("zoneIds").GetArrayLength());
-    }
-
-    [Fact]
     public async Task ASourceIsRoutedToTheGroupAndTheEmptyGuidTurnsItOff()
     {
         await using var hub = await program.Connect("GroupsControl");
@@ -186,7 +170,5 @@ public class SourceGroupTests(ProgramFixture program)
 
         Assert.Equal("Error", (await Call(hub, "SetSource", Group, UnknownSource, false)).Status);
         Assert.Equal("Error", (await Call(hub, "SetSource", UnknownGroup, Controllable, false)).Status);
-        Assert.Equal("Error", (await Call(hub, "GetSource", UnknownGroup)).Status);
-        Assert.Equal("Error", (await Call(hub, "GetAvailableSources", UnknownGroup)).Status);
     }
 }

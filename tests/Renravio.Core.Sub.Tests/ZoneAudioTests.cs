@@ -4,6 +4,8 @@ using Renravio.Core.Sub.Helpers;
 using Renravio.Core.Sub.Models;
 using RenravioInterfaces;
 
+using static Renravio.Core.Sub.Tests.ProgramFixture;
+
 namespace Renravio.Core.Sub.Tests;
 
 /// <summary>
@@ -28,8 +30,6 @@ public class ZoneAudioTests(ProgramFixture program)
     private const string Doorbell = "c1000000-0000-4000-8000-000000000001";
     private const string Off = "00000000-0000-0000-0000-000000000000";
 
-    private static JsonElement At(CwsResponse response, int index) => (JsonElement)response.Message![index]!;
-
     private static async Task<CwsResponse> Call(HubConnection hub, string method, params object[] args)
     {
         return await hub.InvokeCoreAsync<CwsResponse>(method, args);
@@ -40,16 +40,6 @@ public class ZoneAudioTests(ProgramFixture program)
 
     private static async Task<string> Route(HubConnection hub, string zone) =>
         At(await Call(hub, "GetAudioRoute", zone), 0).GetProperty("route").GetString()!;
-
-    private static async Task Until(Func<Task<bool>> condition, int seconds = 5)
-    {
-        var end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!await condition())
-        {
-            Assert.True(DateTime.UtcNow < end, "condition not met in time");
-            await Task.Delay(50);
-        }
-    }
 
     [Fact]
     public async Task VolumeAndMuteAreSetReadAndSentToOtherClients()

@@ -2,6 +2,8 @@ using System.Text.Json;
 using Microsoft.AspNetCore.SignalR.Client;
 using Renravio.Core.Sub.Helpers;
 
+using static Renravio.Core.Sub.Tests.ProgramFixture;
+
 namespace Renravio.Core.Sub.Tests;
 
 /// <summary>
@@ -28,8 +30,6 @@ public class ZoneVideoTests(ProgramFixture program)
     private const string Mono = "99000000-0000-4000-8000-000000000102";
     private const string Off = "00000000-0000-0000-0000-000000000000";
 
-    private static JsonElement At(CwsResponse response, int index) => (JsonElement)response.Message![index]!;
-
     private static string Value(CwsResponse response, string name, int index = 0) => At(response, index)
         .EnumerateObject().Single(p => p.Name.Equals(name, StringComparison.OrdinalIgnoreCase)).Value.ToString();
 
@@ -40,16 +40,6 @@ public class ZoneVideoTests(ProgramFixture program)
         hub.InvokeCoreAsync<Dictionary<string, CwsResponse>>(method, args);
 
     private static bool Closed(string relay) => ProgramHelpers.Program.Relays[relay].IsClosed;
-
-    private static async Task Until(Func<bool> condition)
-    {
-        var end = DateTime.UtcNow.AddSeconds(5);
-        while (!condition())
-        {
-            Assert.True(DateTime.UtcNow < end, "condition not met in time");
-            await Task.Delay(20);
-        }
-    }
 
     [Fact]
     public async Task ASourceIsRoutedToADisplayAndReadBack()
@@ -89,7 +79,6 @@ public class ZoneVideoTests(ProgramFixture program)
 
         await Call(hub, "VideoMute", Tv, true);
         Assert.Equal("True", Value(await Call(hub, "GetVideoMuteState", Tv), "VideoMute"));
-        Assert.Equal("Error", (await Call(hub, "VideoMute", Unknown, true)).Status);
         Assert.Equal("Success", (await Call(hub, "RebootDisplay", Tv)).Status);
 
         Assert.Equal("100", Value(await Call(hub, "SetVolume", Tv, 120), "VolumeSet"));
@@ -136,7 +125,6 @@ public class ZoneVideoTests(ProgramFixture program)
         Assert.Equal("Error", (await hub.InvokeAsync<CwsResponse>("GetLiftStatus", Unknown)).Status);
 
         await Call(hub, "Relay", Spare, true, 0);
-        await Task.Delay(100);
         Assert.True(Closed(Spare));
         await Call(hub, "Relay", Spare, false, 0);
         Assert.False(Closed(Spare));

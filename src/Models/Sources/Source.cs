@@ -29,8 +29,6 @@ public class Source
     public string Id { get; }
     public string Name { get; }
     public bool Controllable { get; }
-    /// <summary>When the last reboot was requested, null if none was.</summary>
-    public DateTime? RebootRequestedAt { get; private set; }
 
     public IEnumerable<int> GetDigitalKeys() => _digitals.Keys.Order();
     public IEnumerable<int> GetAnalogKeys() => _analogs.Keys.Order();
@@ -50,7 +48,6 @@ public class Source
     {
         if (!Controllable)
             return Task.FromResult($"Error: source {Id} is not controllable");
-        RebootRequestedAt = DateTime.UtcNow;
         _log.Information("Reboot of source {Id} requested", Id);
         return Task.FromResult($"Reboot of source {Id} requested");
     }
@@ -73,13 +70,8 @@ public class SourceEndpoint
 
     public SourceEndpoint(SourceConfig config)
     {
-        Id = config.Id;
-        Route = config.Route;
         SetTtl(config.Ttl);
     }
-
-    public string Id { get; }
-    public SourceRouteInfo Route { get; }
 
     /// <summary>A time-to-live is 1 to 255 hops.</summary>
     public void SetTtl(int ttl)

@@ -69,7 +69,7 @@ public class LightsShade
     public void ChangeAreaLevelByPercent(int percent, int ramp)
     {
         foreach (var load in UnparkedLoads)
-            load.SetLevelPercent(Math.Clamp(load.GetLoadPercent() + percent, 0, 100), ramp);
+            load.SetLevelPercent(load.GetLoadPercent() + percent, ramp);
     }
 
     public void SetAreaKelvin(int kelvin)

@@ -44,7 +44,6 @@ public class LightsShadeLoad
     internal int Kelvin { get; private set; }
     internal int Hue { get; private set; }
     internal int Saturation { get; private set; }
-    internal int Effect { get; private set; }
     internal string Mode { get; private set; } = LightingHelpers.ModeMono;
 
     /// <summary>
@@ -103,7 +102,7 @@ public class LightsShadeLoad
 
     internal void SetKelvin(int kelvin)
     {
-        Kelvin = Math.Clamp(kelvin, 1700, 6500);
+        Kelvin = kelvin;
         Mode = LightingHelpers.ModeCCT;
     }
 
@@ -116,7 +115,6 @@ public class LightsShadeLoad
 
     internal void SetEffect(int effectNumber)
     {
-        Effect = effectNumber;
         Mode = LightingHelpers.ModeEffect;
     }
 

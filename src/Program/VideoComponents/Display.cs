@@ -7,7 +7,7 @@ namespace Renravio.Core.Sub.Program.VideoComponents;
 
 /// <summary>
 /// A display of a zone (the zone config's Video entries). The display is a device: the class keeps
-/// the power, input, route, video mute, volume (0-100), mute and brightness (0-100) it is given and
+/// the input, route, video mute, volume (0-100), mute and brightness (0-100) it is given and
 /// reads them back. Brightness is supported when the DisplayControl's ControlCommands name a
 /// brightness command. The lift and screen are driven through the relays their LiftControls name:
 /// a pulse relay is pulsed for its PulseTime, a hold relay is closed and the other direction's
@@ -17,7 +17,6 @@ public class Display
 {
     private const int VolumeStep = 1;
     private const int BrightnessStep = 10;
-    private static readonly TimeSpan ButtonInterval = TimeSpan.FromMilliseconds(100);
     private static readonly string Off = Guid.Empty.ToString();
 
     private readonly ILogger _log = Log.ForContext<Display>();
@@ -42,7 +41,6 @@ public class Display
     public string Id { get; }
     public List<ZoneSourceConfig> AvailableSources { get; }
     public bool BrightnessSupported { get; }
-    public bool Power { get; private set; }
     public int Input { get; private set; }
     public AccessoryStatus LiftStatus { get; private set; }
     public AccessoryStatus ScreenStatus { get; private set; }
@@ -59,7 +57,6 @@ public class Display
             return DisplayOff();
         var source = AvailableSources.FirstOrDefault(s => s.Id == sourceId)
             ?? throw new ArgumentException($"Source {sourceId} is not available to display {Id}");
-        Power = true;
         Input = source.Input;
         _route = source.Id;
         _log.Information("Display {Id} on input {Input} for source {SourceId}", Id, Input, sourceId);
@@ -67,19 +64,12 @@ public class Display
     }
 
     /// <summary>
-    /// Turns the display off; with lowerAccessories also drives the lift down and the screen up.
+    /// Turns the display off. ZoneVideo passes true, ZoneAudioVideo nothing; no caller says what
+    /// the flag is for.
     /// </summary>
-    public bool DisplayOff(bool lowerAccessories = false)
+    public bool DisplayOff(bool reserved = false)
     {
-        Power = false;
         _route = Off;
-        if (lowerAccessories)
-        {
-            if (_config.LiftControls?.HasLift == true)
-                LiftRelayControl(false);
-            if (_config.LiftControls?.HasScreen == true)
-                ScreenRelayControl(true);
-        }
         _log.Information("Display {Id} off", Id);
         return true;
     }
@@ -87,7 +77,6 @@ public class Display
     /// <summary>Turns the display on to an input; the route is the source on that input, if any.</summary>
     public void DisplaySetInput(int input)
     {
-        Power = true;
         Input = input;
         _route = AvailableSources.FirstOrDefault(s => s.Input == input)?.Id ?? Off;
     }
@@ -103,10 +92,10 @@ public class Display
     public int DisplayVolumeGet() => _volume;
 
     /// <summary>While pressed, steps the volume up until 100; released, stops.</summary>
-    public bool DisplayVolumeUpTrigger(bool state) => _button.Press(state, () => DisplayVolumeSet(_volume + VolumeStep), ButtonInterval);
+    public bool DisplayVolumeUpTrigger(bool state) => _button.Press(state, () => DisplayVolumeSet(_volume + VolumeStep));
 
     /// <summary>While pressed, steps the volume down until 0; released, stops.</summary>
-    public bool DisplayVolumeDnTrigger(bool state) => _button.Press(state, () => DisplayVolumeSet(_volume - VolumeStep), ButtonInterval);
+    public bool DisplayVolumeDnTrigger(bool state) => _button.Press(state, () => DisplayVolumeSet(_volume - VolumeStep));
 
     /// <summary>Toggles the mute and answers the new state.</summary>
     public bool DisplayVolumeMuteTrigger() => _muted = !_muted;
@@ -149,8 +138,8 @@ public class Display
         var controls = _config.LiftControls;
         var relay = function switch
         {
-            RelayFunctions.DisplayPowerOn or RelayFunctions.Up => controls?.LiftUpControls ?? controls?.ScreenUpControls,
-            RelayFunctions.DisplayPowerOff or RelayFunctions.Down => controls?.LiftDownControls ?? controls?.ScreenDownControls,
+            RelayFunctions.DisplayPowerOn => controls?.LiftUpControls ?? controls?.ScreenUpControls,
+            RelayFunctions.DisplayPowerOff => controls?.LiftDownControls ?? controls?.ScreenDownControls,
             _ => null
         };
         return relay?.RelayId ?? "";

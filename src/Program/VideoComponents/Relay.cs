@@ -17,11 +17,9 @@ public class Relay
     public Relay(RelaySettings settings)
     {
         Id = settings.Id;
-        Number = settings.Number;
     }
 
     public string Id { get; }
-    public int Number { get; }
     public bool IsClosed { get; private set; }
 
     public void Close() => Set(true, null);

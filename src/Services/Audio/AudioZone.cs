@@ -17,7 +17,6 @@ public partial class AudioZone
     public const double MinDb = -80;
     public const double MaxDb = 0;
     private const int ButtonStep = 1;
-    private static readonly TimeSpan ButtonInterval = TimeSpan.FromMilliseconds(100);
     private static readonly TimeSpan RampInterval = TimeSpan.FromMilliseconds(50);
     private static readonly string Off = Guid.Empty.ToString();
 
@@ -153,10 +152,10 @@ public partial class AudioZone
         SetFollowers(SourceOnInput(input, stereo)?.Id ?? Off);
 
     /// <summary>While pressed, steps the level up until the max volume; released, stops.</summary>
-    public bool VolumeUpTrigger(bool state) => _button.Press(state, () => StepLevel(ButtonStep), ButtonInterval);
+    public bool VolumeUpTrigger(bool state) => _button.Press(state, () => StepLevel(ButtonStep));
 
     /// <summary>While pressed, steps the level down until 0; released, stops.</summary>
-    public bool VolumeDnTrigger(bool state) => _button.Press(state, () => StepLevel(-ButtonStep), ButtonInterval);
+    public bool VolumeDnTrigger(bool state) => _button.Press(state, () => StepLevel(-ButtonStep));
 
     private void StepLevel(int step)
     {
