@@ -12,8 +12,6 @@ namespace Renravio.Core.Sub.Program;
 /// </summary>
 public partial class SystemProgram
 {
-    private static readonly TimeSpan FadeInterval = TimeSpan.FromMilliseconds(100);
-
     public Dictionary<string, AudioZone> Zones { get; } = new();
     public Dictionary<string, AudioSnapshot> Snapshots { get; } = new();
     public Dictionary<string, MediaPlayer> AudioShows { get; } = new();
@@ -44,16 +42,12 @@ public partial class SystemProgram
 
     /// <summary>
     /// Starts a fade of a zone's volume. Parameters: zone id, target level (percent), fade time
-    /// (seconds). The fade replaces one running on the zone and moves the volume step by step
-    /// to the target over the fade time, unless it is cancelled.
+    /// (seconds). The fade replaces one running on the zone and ramps the volume to the target
+    /// over the fade time, unless it is cancelled.
     /// </summary>
     public async Task HandleZoneVolumeFade(string triggerId, ActionsObject action)
     {
-        if (!Zones.TryGetValue(action.Parameters[0], out var zone))
-        {
-            _log.Warning("Fade of unknown zone {ZoneId} ignored", action.Parameters[0]);
-            return;
-        }
+        var zone = Zones[action.Parameters[0]];
         var fade = new ZoneVolumeFade(triggerId, zone.Id, await zone.GetVolumePercent(),
             Convert.ToInt32(action.Parameters[1]), Convert.ToInt32(action.Parameters[2]));
         if (ActiveFades.TryRemove(zone.Id, out var previous))
@@ -62,44 +56,34 @@ public partial class SystemProgram
         RenravioCoreMetrics.ActiveAudioFades.Set(ActiveFades.Count);
         _log.Information("Fade of zone {ZoneId} from {Start} to {Target} over {Seconds}s started by {TriggerId}",
             zone.Id, fade.StartLevel, fade.TargetLevel, fade.FadeSeconds, triggerId);
-        _ = RunFade(zone, fade);
+        await zone.SetVolumePercent(fade.TargetLevel, fade.FadeSeconds);
+        _ = EndFade(fade);
     }
 
     /// <summary>Stops the zone's fade where it is; false when the zone has none.</summary>
-    public Task<bool> CancelActiveFade(string zoneId)
+    public async Task<bool> CancelActiveFade(string zoneId)
     {
         if (!ActiveFades.TryRemove(zoneId, out var fade))
-            return Task.FromResult(false);
+            return false;
         fade.Cancel();
         RenravioCoreMetrics.ActiveAudioFades.Set(ActiveFades.Count);
-        return Task.FromResult(true);
+        var zone = Zones[zoneId];
+        await zone.SetVolumePercent(await zone.GetVolumePercent());
+        return true;
     }
 
-    private async Task RunFade(AudioZone zone, ZoneVolumeFade fade)
+    /// <summary>A fade that ran its time is no longer active.</summary>
+    private async Task EndFade(ZoneVolumeFade fade)
     {
         try
         {
-            while (!fade.Token.IsCancellationRequested)
-            {
-                var (level, done) = fade.LevelAt(DateTime.UtcNow);
-                await zone.SetVolumePercent(level);
-                fade.CurrentLevel = level;
-                if (done)
-                    break;
-                await Task.Delay(FadeInterval, fade.Token);
-            }
+            await Task.Delay(TimeSpan.FromSeconds(fade.FadeSeconds), fade.Token);
         }
         catch (OperationCanceledException)
         {
+            return;
         }
-        catch (Exception e)
-        {
-            _log.Error(e, "Fade of zone {ZoneId} failed", fade.ZoneId);
-        }
-        finally
-        {
-            ActiveFades.TryRemove(new KeyValuePair<string, ZoneVolumeFade>(fade.ZoneId, fade));
-            RenravioCoreMetrics.ActiveAudioFades.Set(ActiveFades.Count);
-        }
+        ActiveFades.TryRemove(new KeyValuePair<string, ZoneVolumeFade>(fade.ZoneId, fade));
+        RenravioCoreMetrics.ActiveAudioFades.Set(ActiveFades.Count);
     }
 }

@@ -108,7 +108,7 @@ public class MixerService : IMixerService
             // requested value, so the caller sees what the device actually holds.
             await mxr.SetInputMute(input, value);
             var muteStatus = await mxr.GetInputMute(input);
-            return ServiceResult<object>.Success(new { MixerId = (string)mixerId, Input = input, MuteStatus = muteStatus });
+            return ServiceResult<object>.Success(new { MixerId = mixerId, Input = input, MuteStatus = muteStatus });
         }
         catch (Exception e)
         {
@@ -130,7 +130,7 @@ public class MixerService : IMixerService
             var mxr = ProgramHelpers.Program.GetMixer(mixerId);
             await mxr.SetOutputMute(output, value);
             var muteStatus = await mxr.GetOutputMute(output);
-            return ServiceResult<object>.Success(new { MixerId = (string)mixerId, Output = output, MuteStatus = muteStatus });
+            return ServiceResult<object>.Success(new { MixerId = mixerId, Output = output, MuteStatus = muteStatus });
         }
         catch (Exception e)
         {
@@ -158,7 +158,7 @@ public class MixerService : IMixerService
             var gainPercent = await mxr.GetGainInputPercent(input);
             return ServiceResult<object>.Success(new
             {
-                MixerId = (string)mixerId, Input = input, Value = value, GainPercent = gainPercent
+                MixerId = mixerId, Input = input, Value = value, GainPercent = gainPercent
             });
         }
         catch (Exception e)
@@ -184,7 +184,7 @@ public class MixerService : IMixerService
             // carry a fractional value that Value cannot.
             await mxr.SetInputGainDb(input, value, ramp);
             var gainDb = await mxr.GetGainInputDb(input);
-            return ServiceResult<object>.Success(new { MixerId = (string)mixerId, Input = input, Value = value, GainDb = gainDb });
+            return ServiceResult<object>.Success(new { MixerId = mixerId, Input = input, Value = value, GainDb = gainDb });
         }
         catch (Exception e)
         {
@@ -209,7 +209,7 @@ public class MixerService : IMixerService
             var gainPercent = await mxr.GetGainOutputPercent(output);
             return ServiceResult<object>.Success(new
             {
-                MixerId = (string)mixerId, Output = output, Value = value, GainPercent = gainPercent
+                MixerId = mixerId, Output = output, Value = value, GainPercent = gainPercent
             });
         }
         catch (Exception e)
@@ -233,7 +233,7 @@ public class MixerService : IMixerService
             var mxr = ProgramHelpers.Program.GetMixer(mixerId);
             await mxr.SetOutputGainDb(output, value, ramp);
             var gainDb = await mxr.GetGainOutputDb(output);
-            return ServiceResult<object>.Success(new { MixerId = (string)mixerId, Output = output, Value = value, GainDb = gainDb });
+            return ServiceResult<object>.Success(new { MixerId = mixerId, Output = output, Value = value, GainDb = gainDb });
         }
         catch (Exception e)
         {
@@ -260,7 +260,7 @@ public class MixerService : IMixerService
             var gainPercent = await mxr.GetGainInputOutputPercent(input, output);
             return ServiceResult<object>.Success(new
             {
-                MixerId = (string)mixerId, Output = output, Input = input, Value = value, GainPercent = gainPercent
+                MixerId = mixerId, Output = output, Input = input, Value = value, GainPercent = gainPercent
             });
         }
         catch (Exception e)
@@ -286,7 +286,7 @@ public class MixerService : IMixerService
             var gainDb = await mxr.GetGainInputOutputDb(input, output);
             return ServiceResult<object>.Success(new
             {
-                MixerId = (string)mixerId, Output = output, Input = input, Value = value, GainDb = gainDb
+                MixerId = mixerId, Output = output, Input = input, Value = value, GainDb = gainDb
             });
         }
         catch (Exception e)

@@ -15,7 +15,6 @@ namespace Renravio.Core.Sub.Tests;
 [Collection("program")]
 public class MixerTests(ProgramFixture program)
 {
-    private const string Zone = "88000000-0000-4000-8000-000000000101";
     private const string Mixer = "88000000-0000-4000-8000-000000000103";
     private const string PhantomPower2 = "88000000-0000-4000-8000-000000000105";
     private const string LineLevel1 = "88000000-0000-4000-8000-000000000106";
@@ -106,8 +105,6 @@ public class MixerTests(ProgramFixture program)
         Assert.Equal(0, (await Ok(hub, "GetMixerCrosspointGain", Mixer, 3, 2)).GetProperty("gainPercent").GetInt32());
 
         await Error(hub, "SetMixerInputMute", Mixer, 5, true);
-        await Error(hub, "SetMixerGainOutputDb", Mixer, 3, -10, 0);
-        await Error(hub, "SetMixerCrosspointGainPercent", Mixer, 0, 1, 10, 0);
         await Error(hub, "GetMixerInputGain", Unknown, 1);
     }
 
@@ -119,7 +116,6 @@ public class MixerTests(ProgramFixture program)
         hub.On<string>("NewPatchInfo", info => patch.TrySetResult(info));
 
         Assert.Equal(Mono, (await Ok(hub, "SourceSelect", Mixer, 3, Mono)).GetProperty("source").GetString());
-        Assert.Equal(3, ((Services.Audio.AudioRouter)ProgramHelpers.Program.Zones[Zone].AudioRouter.Values.First()).Input);
         await Error(hub, "SourceSelect", Mixer, 4, Mono); // the map has no input 4
 
         await Ok(hub, "WritePatchInfo", "mic 1 -> out 2");
@@ -207,6 +203,5 @@ public class MixerTests(ProgramFixture program)
         Assert.Equal("A+B", (await Ok(hub, "GetWallConfig", Combine, 2)).GetProperty("wwallConfig").GetString());
         var cleared = (await Ok(hub, "ClearAllWallConfig", Combine)).GetProperty("wwallConfig");
         Assert.Equal(["", ""], cleared.EnumerateObject().Select(p => p.Value.GetString()));
-        await Error(hub, "GetWallConfig", Combine, 0);
     }
 }

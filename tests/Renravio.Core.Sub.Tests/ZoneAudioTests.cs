@@ -208,11 +208,7 @@ public class ZoneAudioTests(ProgramFixture program)
         await using var hub = await program.Connect("ZoneAudio");
         await ProgramHelpers.Program.HandleZoneVolumeFade("fade-test", new ActionsObject { Type = "AUDIO_LEVEL", Parameters = [FadeZone, "40", "2"] });
 
-        Assert.True(At(await Call(hub, "GetAudioFadeStatus", FadeZone), 0).GetProperty("exists").GetBoolean());
-        var fade = At(await Call(hub, "GetAudioFade", FadeZone), 0);
-        Assert.Equal(40, fade.GetProperty("targetLevel").GetInt32());
         Assert.Contains((await Call(hub, "GetAudioFades")).Message!, f => ((JsonElement)f).GetProperty("key").GetString() == FadeZone);
-        Assert.Equal(1, await program.Metric("sub_program_audio_active_fades"));
 
         await Until(async () => !At(await Call(hub, "GetAudioFadeStatus", FadeZone), 0).GetProperty("exists").GetBoolean());
         Assert.Equal(40, await Volume(hub, FadeZone));

@@ -1,5 +1,6 @@
 using Renravio.Core.Sub.ConfigFile;
 using Renravio.Core.Sub.Helpers;
+using Renravio.Core.Sub.Services.Controls;
 using RenravioInterfaces;
 using Serilog;
 
@@ -17,16 +18,13 @@ public partial class AudioZone
     public const double MinDb = -80;
     public const double MaxDb = 0;
     private const int ButtonStep = 1;
-    private static readonly TimeSpan RampInterval = TimeSpan.FromMilliseconds(50);
     private static readonly string Off = Guid.Empty.ToString();
 
     private readonly ILogger _log = Log.ForContext<AudioZone>();
     private readonly ZoneConfig _config;
-    private readonly object _lock = new();
-    private double _level;
+    private readonly RampedLevel _level;
     private bool _muted;
     private string _route = Off;
-    private CancellationTokenSource _ramp;
     private readonly HeldButton _button = new();
 
     public AudioZone(ZoneConfig config)
@@ -38,7 +36,7 @@ public partial class AudioZone
         StartupRampTime = Option("StartupRamp", 0);
         Base = Option("Bass", 0);
         Treble = Option("Treble", 0);
-        _level = Math.Clamp(Option("Volume", StartupVolumeLevel), 0, 100);
+        _level = new RampedLevel(Math.Clamp(StartupVolumeLevel, 0, 100));
         AvailableSources = config.AvailabileAudioSources ?? new();
         Followers = config.Follows ?? new();
         AudioRouter = (config.AudioControls ?? new())
@@ -60,19 +58,24 @@ public partial class AudioZone
     /// <summary>Sets the level (0-100 %), at once or over ramp seconds.</summary>
     public Task<bool> SetVolumePercent(int level, int ramp = 0)
     {
-        SetLevel(Math.Clamp(level, 0, 100), ramp);
+        _level.Set(Math.Clamp(level, 0, 100), ramp);
         return Task.FromResult(true);
     }
 
     public Task<bool> SetVolumeDb(int level, int ramp)
     {
-        SetLevel((Math.Clamp(level, MinDb, MaxDb) - MinDb) * 100 / (MaxDb - MinDb), ramp);
+        _level.Set(PercentOf(Math.Clamp(level, MinDb, MaxDb)), ramp);
         return Task.FromResult(true);
     }
 
-    public Task<int> GetVolumePercent() => Task.FromResult((int)Math.Round(_level));
+    public Task<int> GetVolumePercent() => Task.FromResult((int)Math.Round(_level.Value));
 
-    public Task<double> GetVolumeDb() => Task.FromResult(Math.Round(MinDb + _level * (MaxDb - MinDb) / 100, 2));
+    public Task<double> GetVolumeDb() => Task.FromResult(Math.Round(DbOf(_level.Value), 2));
+
+    /// <summary>dB on the linear scale from MinDb at 0 % to MaxDb at 100 %.</summary>
+    public static double DbOf(double percent) => MinDb + percent * (MaxDb - MinDb) / 100;
+
+    public static double PercentOf(double db) => (db - MinDb) * 100 / (MaxDb - MinDb);
 
     /// <summary>The level as a share of the zone's max volume (100 = at the max).</summary>
     public Task<int> GetZoneVolumeMaxScaled(int percent) =>
@@ -159,52 +162,9 @@ public partial class AudioZone
 
     private void StepLevel(int step)
     {
-        var next = Math.Round(_level) + step;
+        var next = Math.Round(_level.Value) + step;
         if (next >= 0 && next <= Math.Min(100, MaxVolume))
-            SetLevel(next, 0);
-    }
-
-    private void SetLevel(double target, int rampSeconds)
-    {
-        CancellationTokenSource ramp;
-        double from;
-        lock (_lock)
-        {
-            _ramp?.Cancel();
-            _ramp = null;
-            if (rampSeconds <= 0)
-            {
-                _level = target;
-                return;
-            }
-            ramp = _ramp = new CancellationTokenSource();
-            from = _level;
-        }
-        _ = Ramp(from, target, TimeSpan.FromSeconds(rampSeconds), ramp.Token);
-    }
-
-    private async Task Ramp(double from, double to, TimeSpan time, CancellationToken token)
-    {
-        var start = DateTime.UtcNow;
-        try
-        {
-            while (true)
-            {
-                await Task.Delay(RampInterval, token);
-                var part = Math.Min(1, (DateTime.UtcNow - start) / time);
-                lock (_lock)
-                {
-                    if (token.IsCancellationRequested)
-                        return;
-                    _level = from + (to - from) * part;
-                }
-                if (part >= 1)
-                    return;
-            }
-        }
-        catch (OperationCanceledException)
-        {
-        }
+            _level.Set(next, 0);
     }
 
     private int Option(string key, int fallback) =>
@@ -239,7 +199,6 @@ public class ZoneVolumeFade
         StartLevel = startLevel;
         TargetLevel = targetLevel;
         FadeSeconds = fadeSeconds;
-        CurrentLevel = startLevel;
     }
 
     public string TriggerId { get; }
@@ -248,17 +207,8 @@ public class ZoneVolumeFade
     public int TargetLevel { get; }
     public int FadeSeconds { get; }
     public DateTime StartedAt { get; } = DateTime.UtcNow;
-    public int CurrentLevel { get; internal set; }
-    public double RemainingSeconds => Math.Max(0, FadeSeconds - (DateTime.UtcNow - StartedAt).TotalSeconds);
 
     internal CancellationToken Token => _cancel.Token;
 
     internal void Cancel() => _cancel.Cancel();
-
-    /// <summary>The level due at a time, and whether the fade is then complete.</summary>
-    internal (int Level, bool Done) LevelAt(DateTime time)
-    {
-        var part = FadeSeconds <= 0 ? 1 : Math.Min(1, (time - StartedAt).TotalSeconds / FadeSeconds);
-        return ((int)Math.Round(StartLevel + (TargetLevel - StartLevel) * part), part >= 1);
-    }
 }
