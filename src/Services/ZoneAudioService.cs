@@ -521,7 +521,7 @@ public class ZoneAudioService : IZoneAudioService
             }
             var route = await zone.GetARoute();
             var data = new List<object> { new { zoneid, first, cmdStatus, route },
-                new { RouterOutput = first?.Output.ToString() } };
+                new { RouterOutput = first?.Output.ToString(), RouteState = route, IsStereo = false } };
             return ServiceResult<object>.Success(data);
         }
         catch (Exception e)

@@ -15,6 +15,7 @@ namespace Renravio.Core.Sub.Tests;
 [Collection("program")]
 public class MixerTests(ProgramFixture program)
 {
+    private const string Boardroom = "88000000-0000-4000-8000-000000000101";
     private const string Mixer = "88000000-0000-4000-8000-000000000103";
     private const string PhantomPower2 = "88000000-0000-4000-8000-000000000105";
     private const string LineLevel1 = "88000000-0000-4000-8000-000000000106";
@@ -116,6 +117,8 @@ public class MixerTests(ProgramFixture program)
         hub.On<string>("NewPatchInfo", info => patch.TrySetResult(info));
 
         Assert.Equal(Mono, (await Ok(hub, "SourceSelect", Mixer, 3, Mono)).GetProperty("source").GetString());
+        await using var zone = await program.Connect("ZoneAudio");
+        Assert.Equal(Mono, At(await zone.InvokeAsync<CwsResponse>("GetAudioRoute", Boardroom)).GetProperty("route").GetString());
         await Error(hub, "SourceSelect", Mixer, 4, Mono); // the map has no input 4
 
         await Ok(hub, "WritePatchInfo", "mic 1 -> out 2");

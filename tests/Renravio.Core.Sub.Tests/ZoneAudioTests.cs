@@ -155,6 +155,8 @@ public class ZoneAudioTests(ProgramFixture program)
         Assert.Equal(Off, await Route(hub, Leader));
         await Until(() => { lock (routerChanges) return Task.FromResult(routerChanges.Count == 3); });
         Assert.Equal((Leader, "11", Off), routerChanges[2]);
+        Assert.Equal("Success", (await Call(hub, "SetAudioRoute", Follower, Off)).Status);
+        Assert.Equal(Off, await Route(hub, Follower));
     }
 
     [Fact]

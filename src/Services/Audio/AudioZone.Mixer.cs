@@ -10,12 +10,13 @@ public partial class AudioZone
 {
     public List<PhantomPower> PhantomPowers { get; } = new();
 
-    /// <summary>Gives one router the input of a source available to the zone (0 for the empty GUID).</summary>
+    /// <summary>Gives one router the input of a source available to the zone (0 for the empty GUID); the zone's route reads that source.</summary>
     public Task SetRouter(string routerId, string sourceId)
     {
         var router = (AudioRouter)AudioRouter[routerId];
         router.Input = sourceId == Off ? 0 : AvailableSources.FirstOrDefault(s => s.Id == sourceId)?.Input
             ?? throw new ArgumentException($"Source {sourceId} is not available to zone {Id}");
+        _route = sourceId;
         return Task.CompletedTask;
     }
 
