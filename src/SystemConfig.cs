@@ -62,7 +62,8 @@ public class SystemConfig : ISystemConfig
         }
         catch (Exception e)
         {
-            _log.Error(e, "Unable to boot System");
+            Serilog.Log.ForContext<SystemConfig>().Error(e, "Unable to boot System");
+            throw;
         }
     }
 

@@ -849,9 +849,8 @@ public class TriggerHandler
                 
                 var processorId = action.Parameters[0];
 
-                // Sheers compare the processor id and ignore actions meant for another processor.
-                // The drapes, lights, climate, delay and backlight cases read the id but do not
-                // check it.
+                // Each dynamic and backlight case compares the processor id and ignores actions
+                // meant for another processor.
                 if (processorId != Program.ProcessorId)
                 {
                     _logger.Debug("Ignoring dynamic sheers because its not for this processor");
@@ -892,6 +891,7 @@ public class TriggerHandler
             {
                 //call main service endpoint for settings
                 var processorId = action.Parameters[0];
+                if (processorId != Program.ProcessorId) return;
                
                 
                 var dynamicSettings = await GetMainDynamicSettings();
@@ -926,6 +926,7 @@ public class TriggerHandler
                 //call main service endpoint for settings
                 
                 var processorId = action.Parameters[0];
+                if (processorId != Program.ProcessorId) return;
                 
                 var dynamicSettings = await GetMainDynamicSettings();
                 var dynSettings = GetDynSettingsViaKeyName(trigger, dynamicSettings);
@@ -951,6 +952,7 @@ public class TriggerHandler
                 //call main service endpoint for settings
                 
                 var processorId = action.Parameters[0];
+                if (processorId != Program.ProcessorId) return;
                 
                 var dynamicSettings = await GetMainDynamicSettings();
                 var dynSettings = GetDynSettingsViaKeyName(trigger, dynamicSettings);
@@ -974,6 +976,7 @@ public class TriggerHandler
                 //call main service endpoint for settings
                 
                 var processorId = action.Parameters[0]; 
+                if (processorId != Program.ProcessorId) return;
                 
                 var dynamicSettings = await GetMainDynamicSettings();
                 var dynSettings = GetDynSettingsViaKeyName(trigger, dynamicSettings);
@@ -994,6 +997,7 @@ public class TriggerHandler
                 //call main service endpoint for settings
                 
                 var processorId = action.Parameters[0];
+                if (processorId != Program.ProcessorId) return;
                 
                 var dynamicSettings = await GetMainDynamicSettings();
                 var dynSettings = GetDynSettingsViaKeyName(trigger, dynamicSettings);
@@ -1329,12 +1333,11 @@ public class TriggerHandler
                 var currentZoneSource = await zone.GetARoute();
                 
                 // A route equal to the empty Guid means the zone is off. With disallowFromOff set,
-                // the method returns rather than continuing, so zones later in the group list are
-                // not processed.
+                // that zone is skipped and the zones later in the group list are still processed.
                 if(currentZoneSource == Guid.Empty.ToString() & disallowFromOff)
                 {
                     _logger.Debug("Zone {ZoneId} Action Option {DisallowFromOff} enabled and getARoute returned off, so ignoring set request", zoneId, DisallowFromOffOption);
-                    return;
+                    continue;
                 }
                 
                 // The current route is captured before SetRoute, so a revert restores the source
@@ -1355,10 +1358,11 @@ public class TriggerHandler
                 {
                     var src = zone.AvailableSources.FirstOrDefault(x => x.Id == action.Parameters[1]);
 
-                    // An unknown source id leaves the route unchanged, yet the hub notification
-                    // and Kafka publish below still carry the requested id.
-                    if (src != null)
-                        await zone.SetRoute(src.Id);
+                    // An unknown source id leaves the route unchanged and sends no hub notification
+                    // or Kafka publish for that zone.
+                    if (src == null)
+                        continue;
+                    await zone.SetRoute(src.Id);
 
                     RunInHubContext<ZoneAudio>(async context =>
                     {
@@ -1549,12 +1553,12 @@ public class TriggerHandler
                 // The route is read before SetRoute so the stored revert points back to the
                 // previous source.
                 var currentDisplayRoute = display.GetRoute();
-                // As with audio, an off display with disallowFromOff set returns and skips the
-                // remaining displays in the group.
+                // As with audio, an off display with disallowFromOff set is skipped; the remaining
+                // displays in the group are still processed.
                 if(currentDisplayRoute == Guid.Empty.ToString() & disallowFromOff)
                 {
                     _logger.Debug("Display {DisplayId} Action Option {DisallowFromOff} enabled and getroute returned off, so ignoring set request", displayId, DisallowFromOffOption);
-                    return;
+                    continue;
                 }
 
                 HandleRevertAfter(revertAfterId, new RevertAfterStoreObject

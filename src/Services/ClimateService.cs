@@ -66,9 +66,8 @@ namespace Renravio.Core.Sub.Services
             }
             catch (Exception e)
             {
-                // If data is null, reading data.Id here throws inside the catch block itself, so
-                // that exception leaves the method.
-                ErrorMessageContainer errorMessage = ProgramHelpers.CreateErrorMessage(ErrorMessageType.Climate, nameof(UpdateClimateZone), e, "", "", "", "", "", "", "", "", "", "", "", "", "", data.Id, "", "");
+                // A null data has no id, so the error then names no climate id.
+                ErrorMessageContainer errorMessage = ProgramHelpers.CreateErrorMessage(ErrorMessageType.Climate, nameof(UpdateClimateZone), e, "", "", "", "", "", "", "", "", "", "", "", "", "", data?.Id, "", "");
                 _logger.Error(e, errorMessage.LogMessage);
                 return ServiceResult<object>.Failure(errorMessage.FrontEndResponse);
             }

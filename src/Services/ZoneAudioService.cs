@@ -798,7 +798,7 @@ public class ZoneAudioService : IZoneAudioService
                 dict.Add(zone, new CwsResponse
                 {
                     Status = "Success",
-                    Message = new List<object> { result.Data! }
+                    Message = result.Data as List<object> ?? new List<object>()
                 });
             }
         }

@@ -38,7 +38,7 @@ public class Startup
         {
             builder.AllowAnyHeader()
                 .AllowAnyMethod()
-                .SetIsOriginAllowed(host => true) // This is key for allowing any origin with credentials
+                .WithOrigins(Configuration.GetSection("CorsOrigins").Get<string[]>() ?? []) // only the listed origins, with credentials
                 .AllowCredentials();
         }));
 

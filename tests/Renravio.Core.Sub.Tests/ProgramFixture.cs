@@ -76,7 +76,7 @@ public sealed class ProgramFixture : IDisposable, ILogEventSink
 
     public void Dispose() => _events.Stop();
 
-    private class TestEvents : ISystemEvents
+    internal class TestEvents : ISystemEvents
     {
         public event EventHandler SystemStoping;
         public void Stop() => SystemStoping?.Invoke(this, EventArgs.Empty);

@@ -21,11 +21,11 @@ namespace Renravio.Core.Sub.Tests;
 public class ScheduledEventsTests(ProgramFixture program)
 {
     private static string Id(string tail) => "11000000-0000-4000-8000-" + tail;
-    private static readonly string Processor = Id("000000000001"), Zone = Id("0000000000a1");
+    private static readonly string Processor = Id("000000000001"), Zone = Id("0000000000a1"), Zone2 = Id("0000000000a2");
     private static readonly string Source1 = Id("0000000005c1"), Source2 = Id("0000000005c2");
     private static readonly string Area = Id("0000000001a0"), Load1 = Id("0000000001a1"), Load2 = Id("0000000001a2");
     private static readonly string Shades = Id("0000000002a0"), Sheer = Id("0000000002a1"), Drape = Id("0000000002a2");
-    private static readonly string Mixer = Id("0000000000e2"), Display = Id("0000000000d1"), Wall = Id("0000000000f1");
+    private static readonly string Mixer = Id("0000000000e2"), Display = Id("0000000000d1"), Display2 = Id("0000000000d2"), Wall = Id("0000000000f1");
     private static readonly string Group = Id("0000000006a1"), Controlled = Id("0000000005c9");
     private const string Bedroom = "7a2e3d4f-1b5c-4d6e-9f0a-161718192021";
     private const string Fire = "c0000000-0000-4000-8000-000000000001", Water = "c0000000-0000-4000-8000-000000000002";
@@ -183,11 +183,11 @@ public class ScheduledEventsTests(ProgramFixture program)
         Assert.InRange((int)sent[3], 60, 100);
         Assert.Equal(new object[] { Mixer, "2", "true", true }, await mute.Task.WaitAsync(TimeSpan.FromSeconds(5)));
 
-        var fromOff = Event("11-from-off", A("AUDIO_SOURCE", Zone, Source2));
+        var fromOff = Event("11-from-off", A("AUDIO_SOURCE", Group, Source2));
         fromOff.Actions[0].Options = new() { ["disallowFromOff"] = "true" };
-        await Run(hub, "11-audio-off", A("AUDIO_SOURCE", Zone, Off));
+        await Run(hub, "11-audio-off", A("AUDIO_SOURCE", Zone, Off), A("AUDIO_SOURCE", Zone2, Source1));
         await Run(hub, fromOff);
-        Assert.Equal(Off, await zone.GetARoute());
+        Assert.Equal((Off, Source2), (await zone.GetARoute(), await P.Zones[Zone2].GetARoute()));
     }
 
     [Fact]
@@ -197,6 +197,11 @@ public class ScheduledEventsTests(ProgramFixture program)
         await Run(hub, "11-group", A("AUDIO_SOURCE", Zone, Off), A("VIDEO_SOURCE", Display, Off),
             A("AUDIO_SOURCE", Group, Source1), A("VIDEO_SOURCE", Group, Source1));
         Assert.Equal((Source1, Source1), (await P.Zones[Zone].GetARoute(), P.Displays[Display].GetRoute()));
+        var fromOff = Event("11-video-from-off", A("VIDEO_SOURCE", Group, Source2));
+        fromOff.Actions[0].Options = new() { ["disallowFromOff"] = "true" };
+        await Run(hub, "11-video-off", A("VIDEO_SOURCE", Display, Off));
+        await Run(hub, fromOff);
+        Assert.Equal((Off, Source2), (P.Displays[Display].GetRoute(), P.Displays[Display2].GetRoute()));
         await Run(hub, "11-video", A("VIDEO_SOURCE", Display, Source2), A("VIDEO_BRIGHTNESS", Display, "40"),
             A("VIDEO_BRIGHTNESS_UP", Display), A("VIDEO_BRIGHTNESS_UP", Display), A("VIDEO_BRIGHTNESS_DOWN", Display),
             A("VIDEO_WALL_POWER", Wall, "true"), A("VIDEO_WALL_PRESET", Wall, "3"), A("VIDEO_WALL_PRESET_TAKE", Wall),

@@ -26,6 +26,20 @@ public class StartTests(ProgramFixture program)
     }
 
     [Fact]
+    public void AStartWithoutSystemInformationThrowsInsteadOfLeavingAHalfBuiltPlugIn()
+    {
+        var log = Serilog.Log.Logger;
+        try
+        {
+            Assert.Throws<NullReferenceException>(() => new SystemConfig(new ProgramFixture.TestEvents(), null!));
+        }
+        finally
+        {
+            Serilog.Log.Logger = log;
+        }
+    }
+
+    [Fact]
     public async Task ConnectedClientsGaugeFollowsConnections()
     {
         const string gauge = "sub_program_signalr_connected_clients{hub_name=\"version\"}";

@@ -205,6 +205,7 @@ public class ZoneVideoTests(ProgramFixture program)
         Assert.Equal(2, dict.Count);
 
         // The audio route goes by the source's input to the zone and its followers, and off again.
+        Assert.Equal("Error", (await Call(hub, "SetAudioRoute", AvZone, VideoOnly)).Status);
         await Call(hub, "SetAudioRoute", AvZone, Mono);
         var routes = await Dict(hub, "GetAudioRouteDict", (object)new[] { AvZone, AvFollower });
         Assert.Equal(Mono, Value(routes[AvZone], "audioRoute"));

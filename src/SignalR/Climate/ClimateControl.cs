@@ -65,7 +65,7 @@ namespace Renravio.Core.Sub.SignalR.Climate
                 service => service.UpdateClimateZone(data),
                nameof(UpdateClimateZone),
                 Models.ErrorMessageType.Climate,
-                data.Id
+                data?.Id
                 );
         }
     }

@@ -684,14 +684,14 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
                 var zone = ProgramHelpers.Program.Zones[zoneid];
 
                 status = "Success";
-                // Only sources listed for this zone are accepted. An unknown source returns the
-                // available list so the client can choose again.
+                // Only sources listed for this zone are accepted. An unknown source returns an error
+                // with the available list so the client can choose again.
                 var source = zone.AvailableSources.FirstOrDefault(src => src.Id == sourceid);
                 if (source == null)
                 {
                     message = new List<object> { new { Error = "Available Source not found" }, new { Available = zone.AvailableSources.ToList() } };
                     log.Error("Unable to find available source with ID " + sourceid);
-                    return new CwsResponse { Status = status, Message = message };
+                    return new CwsResponse { Status = "Error", Message = message };
                 }
 
                 // The route and the followers are set before any router is checked. If the early
