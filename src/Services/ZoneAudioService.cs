@@ -111,14 +111,12 @@ public class ZoneAudioService : IZoneAudioService
         try
         {
             var zone = ProgramHelpers.Program.Zones[zoneId];
-            // Bass is filled from the zone member named Base; the two names refer to the same tone
-            // setting throughout this service.
             var settings = new ZoneSettings
             {
                 StartupLevelPercent = zone.StartupVolumeLevel,
                 StartupRampSeconds = zone.StartupRampTime,
                 MaxVolumePercent = zone.MaxVolume,
-                Bass = zone.Base,
+                Bass = zone.Bass,
                 Treble = zone.Treble,
             };
 
@@ -147,7 +145,7 @@ public class ZoneAudioService : IZoneAudioService
             zone.StartupVolumeLevel = settings.StartupLevelPercent;
             zone.StartupRampTime = settings.StartupRampSeconds;
             zone.MaxVolume = settings.MaxVolumePercent;
-            zone.Base = settings.Bass;
+            zone.Bass = settings.Bass;
             zone.Treble = settings.Treble;
             await zone.UpdateZoneSettings();
             var data = new { zoneId, settings };
@@ -183,7 +181,7 @@ public class ZoneAudioService : IZoneAudioService
                 StartupLevelPercent = zone.StartupVolumeLevel,
                 StartupRampSeconds = zone.StartupRampTime,
                 MaxVolumePercent = zone.MaxVolume,
-                Bass = zone.Base,
+                Bass = zone.Bass,
                 Treble = zone.Treble,
             };
             await zone.UpdateZoneSettings();
@@ -217,7 +215,7 @@ public class ZoneAudioService : IZoneAudioService
                 StartupLevelPercent = zone.StartupVolumeLevel,
                 StartupRampSeconds = zone.StartupRampTime,
                 MaxVolumePercent = zone.MaxVolume,
-                Bass = zone.Base,
+                Bass = zone.Bass,
                 Treble = zone.Treble,
             };
             await zone.UpdateZoneSettings();

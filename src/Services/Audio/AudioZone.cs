@@ -34,7 +34,7 @@ public partial class AudioZone
         MaxVolume = Option("MaxVolume", 100);
         StartupVolumeLevel = Option("StartupVolume", 50);
         StartupRampTime = Option("StartupRamp", 0);
-        Base = Option("Bass", 0);
+        Bass = Option("Bass", 0);
         Treble = Option("Treble", 0);
         _level = new RampedLevel(Math.Clamp(StartupVolumeLevel, 0, 100));
         AvailableSources = config.AvailabileAudioSources ?? new();
@@ -48,7 +48,7 @@ public partial class AudioZone
     public int MaxVolume { get; set; }
     public int StartupVolumeLevel { get; set; }
     public int StartupRampTime { get; set; }
-    public int Base { get; set; }
+    public int Bass { get; set; }
     public int Treble { get; set; }
     public List<AudioZoneSourceConfig> AvailableSources { get; }
     /// <summary>Zones that take this zone's route whenever it is set.</summary>
@@ -85,7 +85,7 @@ public partial class AudioZone
     public Task UpdateZoneSettings()
     {
         _log.Information("Zone {Id} settings: max {Max}, startup {Startup} over {Ramp}s, bass {Bass}, treble {Treble}",
-            Id, MaxVolume, StartupVolumeLevel, StartupRampTime, Base, Treble);
+            Id, MaxVolume, StartupVolumeLevel, StartupRampTime, Bass, Treble);
         return Task.CompletedTask;
     }
 
