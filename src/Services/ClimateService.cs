@@ -24,8 +24,8 @@ namespace Renravio.Core.Sub.Services
         {
             try
             {
-                var lightingGroups = ProgramHelpers.Program.GetClimateZones();
-                return ServiceResult<object>.Success(lightingGroups);
+                var climateZones = ProgramHelpers.Program.GetClimateZones();
+                return ServiceResult<object>.Success(climateZones);
             }
             catch (Exception e)
             {
