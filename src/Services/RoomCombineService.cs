@@ -21,16 +21,16 @@ namespace Renravio.Core.Sub.Services {
         /// </summary>
         public async Task<ServiceResult<object>> SyncStatus(RoomCombineId combineid) {
             try {
-                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
                 var wallStatus = new Dictionary<int, bool>();
                 var wwallConfig = new Dictionary<int, string>();
 
                 // Walls are numbered from 1 to MaxWalls inclusive; with MaxWalls of 0 or less the
                 // loop never runs and both dictionaries stay empty. Each wall is read one at a
                 // time, status before config.
-                for (int i = 1; i <= cbn.MaxWalls; i++) {
-                    wallStatus.Add(i, await cbn.GetWallStatus(i));
-                    wwallConfig.Add(i, await cbn.GetWallConfigStatus(i));
+                for (int i = 1; i <= roomCombine.MaxWalls; i++) {
+                    wallStatus.Add(i, await roomCombine.GetWallStatus(i));
+                    wwallConfig.Add(i, await roomCombine.GetWallConfigStatus(i));
                 }
 
                 // The two dictionaries go out as separate anonymous objects in one list, so the
@@ -54,16 +54,16 @@ namespace Renravio.Core.Sub.Services {
         /// </summary>
         public async Task<ServiceResult> SetAllWallConfig(RoomCombineId combineid, Dictionary<int, string> config) {
             try {
-                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
                 // Walls are set in the dictionary's enumeration order and each call is awaited
                 // before the next. If one throws, walls already set keep their new config, the
                 // rest are left as they were, and a failure is returned.
                 foreach (var wallconfig in config) {
-                    await cbn.SetWallConfig(wall: wallconfig.Key, config: wallconfig.Value);
+                    await roomCombine.SetWallConfig(wall: wallconfig.Key, config: wallconfig.Value);
                 }
                 // The task from GetStatus is discarded and not awaited, so the response does not
                 // wait for it, and any exception it raises is not caught by the catch block below.
-                _ = cbn.GetStatus();
+                _ = roomCombine.GetStatus();
                 return ServiceResult.Success();
             } catch (Exception e) {
                 var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(SetAllWallConfig), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
@@ -74,8 +74,8 @@ namespace Renravio.Core.Sub.Services {
 
         public async Task<ServiceResult<object>> GetWallConfig(RoomCombineId combineid, int wall) {
             try {
-                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
-                string wallstatus = await cbn.GetWallConfigStatus(wall);
+                IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
+                string wallstatus = await roomCombine.GetWallConfigStatus(wall);
                 var data = new List<object> { new { wwallConfig = wallstatus } };
                 return ServiceResult<object>.Success(data: data);
             } catch (Exception e) {
@@ -87,8 +87,8 @@ namespace Renravio.Core.Sub.Services {
 
         public async Task<ServiceResult<object>> GetWallStatus(RoomCombineId combineid, int wall) {
             try {
-                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
-                bool wallstatus = await cbn.GetWallStatus(wall);
+                IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
+                bool wallstatus = await roomCombine.GetWallStatus(wall);
                 var data = new List<object> { new { walls = wallstatus } };
                 return ServiceResult<object>.Success(data: data);
             } catch (Exception e) {
@@ -104,12 +104,12 @@ namespace Renravio.Core.Sub.Services {
         /// </summary>
         public async Task<ServiceResult<object>> SetWall(RoomCombineId combineid, int wall, bool state) {
             try {
-                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
-                await cbn.SetWall(wall: wall, state: state);
+                IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
+                await roomCombine.SetWall(wall: wall, state: state);
                 // GetStatus is started without being awaited; the returned value comes from
                 // GetWallStatus below, not from this call.
-                _ = cbn.GetStatus();
-                bool wallStatus = await cbn.GetWallStatus(wall: wall);
+                _ = roomCombine.GetStatus();
+                bool wallStatus = await roomCombine.GetWallStatus(wall: wall);
                 // Unlike GetWallStatus, this result is a single anonymous object, not wrapped in a
                 // list.
                 var data = new { walls = wallStatus };
@@ -123,10 +123,10 @@ namespace Renravio.Core.Sub.Services {
 
         public async Task<ServiceResult<object>> SetWallConfig(RoomCombineId combineid, int wall, string config) {
             try {
-                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
-                await cbn.SetWallConfig(wall: wall, config: config);
-                _ = cbn.GetStatus();
-                string wallConfigStatus = await cbn.GetWallConfigStatus(wall: wall);
+                IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
+                await roomCombine.SetWallConfig(wall: wall, config: config);
+                _ = roomCombine.GetStatus();
+                string wallConfigStatus = await roomCombine.GetWallConfigStatus(wall: wall);
                 // The read-back config string goes out under the key "walls", not "wwallConfig",
                 // and is not wrapped in a list.
                 var data = new { walls = wallConfigStatus };
@@ -140,11 +140,11 @@ namespace Renravio.Core.Sub.Services {
 
         public async Task<ServiceResult<object>> ClearWallConfig(RoomCombineId combineid, int wall) {
             try {
-                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
                 // Clearing a wall means writing an empty config string; unlike SetWallConfig, no
                 // GetStatus call follows.
-                await cbn.SetWallConfig(wall: wall, config: string.Empty);
-                string wallConfigStatus = await cbn.GetWallConfigStatus(wall: wall);
+                await roomCombine.SetWallConfig(wall: wall, config: string.Empty);
+                string wallConfigStatus = await roomCombine.GetWallConfigStatus(wall: wall);
                 var data = new { walls = wallConfigStatus };
                 return ServiceResult<object>.Success(data: data);
             } catch (Exception e) {
@@ -160,16 +160,16 @@ namespace Renravio.Core.Sub.Services {
         /// </summary>
         public async Task<ServiceResult<object>> ClearAllWallConfig(RoomCombineId combineid) {
             try {
-                IAudioRoomCombine cbn = ProgramHelpers.Program.GetRoomCombine(combineid);
+                IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
 
                 var wwallConfig = new Dictionary<int, string>();
 
                 // Each wall is cleared and then read back before moving on to the next. A failure
                 // partway leaves the earlier walls cleared and returns only the error, not the
                 // partial dictionary.
-                for (int i = 1; i <= cbn.MaxWalls; i++) {
-                    await cbn.SetWallConfig(i, string.Empty);
-                    wwallConfig.Add(i, await cbn.GetWallConfigStatus(i));
+                for (int i = 1; i <= roomCombine.MaxWalls; i++) {
+                    await roomCombine.SetWallConfig(i, string.Empty);
+                    wwallConfig.Add(i, await roomCombine.GetWallConfigStatus(i));
                 }
                 var data = new { wwallConfig = wwallConfig };
                 return ServiceResult<object>.Success(data: data);
