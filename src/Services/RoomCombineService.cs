@@ -23,20 +23,20 @@ namespace Renravio.Core.Sub.Services {
             try {
                 IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
                 var wallStatus = new Dictionary<int, bool>();
-                var wwallConfig = new Dictionary<int, string>();
+                var wallConfig = new Dictionary<int, string>();
 
                 // Walls are numbered from 1 to MaxWalls inclusive; with MaxWalls of 0 or less the
                 // loop never runs and both dictionaries stay empty. Each wall is read one at a
                 // time, status before config.
                 for (int i = 1; i <= roomCombine.MaxWalls; i++) {
                     wallStatus.Add(i, await roomCombine.GetWallStatus(i));
-                    wwallConfig.Add(i, await roomCombine.GetWallConfigStatus(i));
+                    wallConfig.Add(i, await roomCombine.GetWallConfigStatus(i));
                 }
 
                 // The two dictionaries go out as separate anonymous objects in one list, so the
                 // payload is an array holding a "walls" entry and a "wwallConfig" entry rather
                 // than one object with both keys.
-                var data = new List<object> { new { walls = wallStatus }, new { wwallConfig = wwallConfig } };
+                var data = new List<object> { new { walls = wallStatus }, new { wwallConfig = wallConfig } };
                 return ServiceResult<object>.Success(data: data);
             } catch (Exception e) {
                 // Any failure, including a combine ID that GetRoomCombine cannot resolve, ends up
@@ -162,16 +162,16 @@ namespace Renravio.Core.Sub.Services {
             try {
                 IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
 
-                var wwallConfig = new Dictionary<int, string>();
+                var wallConfig = new Dictionary<int, string>();
 
                 // Each wall is cleared and then read back before moving on to the next. A failure
                 // partway leaves the earlier walls cleared and returns only the error, not the
                 // partial dictionary.
                 for (int i = 1; i <= roomCombine.MaxWalls; i++) {
                     await roomCombine.SetWallConfig(i, string.Empty);
-                    wwallConfig.Add(i, await roomCombine.GetWallConfigStatus(i));
+                    wallConfig.Add(i, await roomCombine.GetWallConfigStatus(i));
                 }
-                var data = new { wwallConfig = wwallConfig };
+                var data = new { wwallConfig = wallConfig };
                 return ServiceResult<object>.Success(data: data);
             } catch (Exception e) {
                 var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(ClearAllWallConfig), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
