@@ -75,8 +75,8 @@ namespace Renravio.Core.Sub.Services {
         public async Task<ServiceResult<object>> GetWallConfig(RoomCombineId combineid, int wall) {
             try {
                 IAudioRoomCombine roomCombine = ProgramHelpers.Program.GetRoomCombine(combineid);
-                string wallstatus = await roomCombine.GetWallConfigStatus(wall);
-                var data = new List<object> { new { wwallConfig = wallstatus } };
+                string wallConfigStatus = await roomCombine.GetWallConfigStatus(wall);
+                var data = new List<object> { new { wwallConfig = wallConfigStatus } };
                 return ServiceResult<object>.Success(data: data);
             } catch (Exception e) {
                 var errorMessage = ProgramHelpers.CreateErrorMessage(type: ErrorMessageType.AudioControls, s: nameof(GetWallConfig), e: e, path: "", request: "", ipAddress: "", headers: "", id: "", combineid: combineid);
