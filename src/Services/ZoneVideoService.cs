@@ -180,8 +180,8 @@ public class ZoneVideoService : IZoneVideoService
         try
         {
             _logger.Debug("Setting WallPreset for Wall {WallId}", wallId);
-            var wallComponients = ProgramHelpers.Program.VideoWalls[wallId];
-            var result = new { active_preset = wallComponients.GetPreset() };
+            var wallComponents = ProgramHelpers.Program.VideoWalls[wallId];
+            var result = new { active_preset = wallComponents.GetPreset() };
 
             return Task.FromResult(ServiceResult.Success(result));
         }
@@ -203,8 +203,8 @@ public class ZoneVideoService : IZoneVideoService
                 throw new InvalidOperationException($"VideoWalls does not contain {wallId}");
             }
 
-            var wallComponients = ProgramHelpers.Program.VideoWalls[wallId];
-            var result = new { active_preset = wallComponients.GetPreviewPreset() };
+            var wallComponents = ProgramHelpers.Program.VideoWalls[wallId];
+            var result = new { active_preset = wallComponents.GetPreviewPreset() };
 
             return Task.FromResult(ServiceResult.Success(result));
         }
@@ -316,9 +316,9 @@ public class ZoneVideoService : IZoneVideoService
                 throw new InvalidOperationException($"VideoWalls does not contain {wallId}");
             }
 
-            var wallComponients = ProgramHelpers.Program.VideoWalls[wallId];
+            var wallComponents = ProgramHelpers.Program.VideoWalls[wallId];
 
-            var result = new { changed = wallComponients.ChangeLayer(displayid, sourceid) };
+            var result = new { changed = wallComponents.ChangeLayer(displayid, sourceid) };
 
             return Task.FromResult(ServiceResult.Success(result));
         }
@@ -340,9 +340,9 @@ public class ZoneVideoService : IZoneVideoService
                 throw new InvalidOperationException($"VideoWalls does not contain {wallId}");
             }
 
-            var wallComponients = ProgramHelpers.Program.VideoWalls[wallId];
+            var wallComponents = ProgramHelpers.Program.VideoWalls[wallId];
 
-            var result = new { changed = wallComponients.ChangeProgramLayer(displayid, sourceid) };
+            var result = new { changed = wallComponents.ChangeProgramLayer(displayid, sourceid) };
             return Task.FromResult(ServiceResult.Success(result));
         }
         catch (Exception ex)
@@ -367,9 +367,9 @@ public class ZoneVideoService : IZoneVideoService
                 throw new InvalidOperationException($"VideoWalls does not contain {wallId}");
             }
 
-            var wallComponients = ProgramHelpers.Program.VideoWalls[wallId];
+            var wallComponents = ProgramHelpers.Program.VideoWalls[wallId];
 
-            var result = new { changed = wallComponients.TakeLayers() };
+            var result = new { changed = wallComponents.TakeLayers() };
 
             return Task.FromResult(ServiceResult.Success(result));
         }
@@ -394,9 +394,9 @@ public class ZoneVideoService : IZoneVideoService
                 throw new InvalidOperationException($"VideoWalls does not contain {wallId}");
             }
 
-            var wallComponients = ProgramHelpers.Program.VideoWalls[wallId];
+            var wallComponents = ProgramHelpers.Program.VideoWalls[wallId];
 
-            var result = new { changed = wallComponients.TakePreset() };
+            var result = new { changed = wallComponents.TakePreset() };
 
             return Task.FromResult(ServiceResult.Success(result));
         }
@@ -421,8 +421,8 @@ public class ZoneVideoService : IZoneVideoService
                 throw new InvalidOperationException($"VideoWalls does not contain {wallId}");
             }
 
-            var wallComponients = ProgramHelpers.Program.VideoWalls[wallId];
-            var result = new { active_preset = wallComponients.ChangePreset(presetNumber) };
+            var wallComponents = ProgramHelpers.Program.VideoWalls[wallId];
+            var result = new { active_preset = wallComponents.ChangePreset(presetNumber) };
 
             return Task.FromResult(ServiceResult.Success(result));
         }
@@ -444,8 +444,8 @@ public class ZoneVideoService : IZoneVideoService
                 throw new InvalidOperationException($"VideoWalls does not contain {wallId}");
             }
 
-            var wallComponients = ProgramHelpers.Program.VideoWalls[wallId];
-            var result = new { active_preset = wallComponients.ChangeProgramPreset(presetNumber) };
+            var wallComponents = ProgramHelpers.Program.VideoWalls[wallId];
+            var result = new { active_preset = wallComponents.ChangeProgramPreset(presetNumber) };
 
             return Task.FromResult(ServiceResult.Success(result));
         }
