@@ -223,8 +223,8 @@ public class ZoneVideoService : IZoneVideoService
     {
         try
         {
-            var pids = new List<string> { layerids };
-            var layerObject = GetVideoWallLayerLogic(false, wallid, pids);
+            var layers = new List<string> { layerids };
+            var layerObject = GetVideoWallLayerLogic(false, wallid, layers);
 
             // First() throws when the map is empty, for example when the only layer id was the
             // all-f id and was skipped. The catch below then turns that into a failure response.
@@ -269,8 +269,8 @@ public class ZoneVideoService : IZoneVideoService
     {
         try
         {
-            var pids = new List<string> { layerids };
-            var layerObject = GetVideoWallLayerLogic(true, wallid, pids);
+            var layers = new List<string> { layerids };
+            var layerObject = GetVideoWallLayerLogic(true, wallid, layers);
 
             var result = new { active_source = layerObject.First().Value };
             return Task.FromResult(ServiceResult.Success(result));
