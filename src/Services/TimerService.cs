@@ -33,11 +33,11 @@ namespace Renravio.Core.Sub.Services // Sub-specific namespace
                     // A timeout of zero deletes the group's timer instead of arming one that
                     // expires at once. Any other value, including a negative one, goes to
                     // AddUdsSleepTimer.
-                    ProgramHelpers.Program.DeleteUdsSleepTimer((string)groupId);
+                    ProgramHelpers.Program.DeleteUdsSleepTimer(groupId);
                 }
                 else
                 {
-                    ProgramHelpers.Program.AddUdsSleepTimer((string)groupId, timeoutMinutes, false);
+                    ProgramHelpers.Program.AddUdsSleepTimer(groupId, timeoutMinutes, false);
                 }
 
                 var data = new { JobId = JobId };
@@ -62,7 +62,7 @@ namespace Renravio.Core.Sub.Services // Sub-specific namespace
             {
                 // Remaining time comes back in seconds even though it is set in minutes. For
                 // example, a fresh 5-minute timer reads about 300.
-                float remainingSeconds = ProgramHelpers.Program.GetUdsSleepTimerInfo((string)groupId);
+                float remainingSeconds = ProgramHelpers.Program.GetUdsSleepTimerInfo(groupId);
                 var data = new { TimeRemainingSeconds = remainingSeconds };
                 return ServiceResult<object>.Success(data);
             }
