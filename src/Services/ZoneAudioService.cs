@@ -735,12 +735,11 @@ public class ZoneAudioService : IZoneAudioService
             }
             else
             {
-                var response = new CwsResponse
+                return new CwsResponse
                 {
                     Status = "Success",
                     Message = result.Data as List<object> ?? new List<object>()
                 };
-                return response;
             }
         }
         );
