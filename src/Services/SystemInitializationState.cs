@@ -1,6 +1,6 @@
 using Renravio.Core.Sub.Interfaces;
 using Renravio.Core.Sub.Helpers;
-using System.Collections.Generic; // Make sure this is added for Dictionary
+using System.Collections.Generic;
 
 namespace Renravio.Core.Sub.Services
 {
