@@ -44,7 +44,7 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                     return new CwsResponse
                     {
                         Status = status,
-                        Message = new List<object> { new bf<bool>(cmdStatus) }
+                        Message = new List<object> { new ReadBackValue<bool>(cmdStatus) }
                     };
                 }
             }
@@ -162,7 +162,7 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                     return new CwsResponse
                     {
                         Status = status,
-                        Message = new List<object> { new bf<bool>(cmdStatus) }
+                        Message = new List<object> { new ReadBackValue<bool>(cmdStatus) }
                     };
                 }
             }
@@ -201,7 +201,7 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                     return new CwsResponse
                     {
                         Status = status,
-                        Message = new List<object> { new bf<bool>(cmdStatus) }
+                        Message = new List<object> { new ReadBackValue<bool>(cmdStatus) }
                     };
                 }
             }
@@ -226,7 +226,7 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                 return new CwsResponse
                 {
                     Status = status,
-                    Message = new List<object> { new bf<bool>(value) }
+                    Message = new List<object> { new ReadBackValue<bool>(value) }
                 };
             }
             catch(Exception e)
@@ -263,7 +263,7 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                     return new CwsResponse
                     {
                         Status = status,
-                        Message = new List<object> { new bf<bool>(cmdStatus) }
+                        Message = new List<object> { new ReadBackValue<bool>(cmdStatus) }
                     };
                 }
             }
@@ -302,7 +302,7 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                 return new CwsResponse
                 {
                     Status = status,
-                    Message = new List<object> { new bf<bool>(value) }
+                    Message = new List<object> { new ReadBackValue<bool>(value) }
                 };
             }
             catch (Exception e)
@@ -331,7 +331,7 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                 return new CwsResponse
                 {
                     Status = status,
-                    Message = new List<object> { new bf<bool>(value) }
+                    Message = new List<object> { new ReadBackValue<bool>(value) }
                 };
             }
             catch (Exception e)
@@ -360,7 +360,7 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                 return new CwsResponse
                 {
                     Status = status,
-                    Message = new List<object> { new bf<bool>(value) }
+                    Message = new List<object> { new ReadBackValue<bool>(value) }
                 };
             }
             catch (Exception e)

@@ -1,9 +1,9 @@
 namespace Renravio.Core.Sub.SignalR.Microphone;
 
 /// <summary>The value a microphone call reads back, as one item of its response.</summary>
-public class bf<T>
+public class ReadBackValue<T>
 {
-    public bf(T value) => Value = value;
+    public ReadBackValue(T value) => Value = value;
 
     public T Value { get; }
 }
