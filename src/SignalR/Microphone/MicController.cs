@@ -29,13 +29,12 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                 status = "Success";
 
                 {
-                    var pwr = pp;
-                    await pwr.SetPhantomPower(value);
-                    bool cmdStatus = pwr.GetPhantomPower();
-                    int output = pwr.Output;
+                    await pp.SetPhantomPower(value);
+                    bool cmdStatus = pp.GetPhantomPower();
+                    int output = pp.Output;
                     // FirstOrDefault returns null when no microphone maps to this phantom power;
                     // the event then carries no mic id.
-                    var micId = ProgramHelpers.Program.MicrophoneConfigs.Values.FirstOrDefault(x => x.PhantomPowerId == pwr.Id);
+                    var micId = ProgramHelpers.Program.MicrophoneConfigs.Values.FirstOrDefault(x => x.PhantomPowerId == pp.Id);
 
                     // The event carries the requested value, not the read-back state. Other
                     // clients can therefore be told a state the device did not reach.
@@ -151,8 +150,7 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                 status = "Success";
 
                 {
-                    var pwr = pp;
-                    bool cmdStatus = pwr.GetToggleStatus(pwr.Input);
+                    bool cmdStatus = pp.GetToggleStatus(pp.Input);
                     int input = pp.Input;
                     
                     // Unlike SetLineLevelLineId, the event uses the micid passed in. This means no
@@ -189,12 +187,11 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                 status = "Success";
 
                 {
-                    var pwr = pp;
-                    await pwr.SetPhantomPower(state);
-                    bool cmdStatus = pwr.GetPhantomPower();
+                    await pp.SetPhantomPower(state);
+                    bool cmdStatus = pp.GetPhantomPower();
                     // For phantom power the channel number comes from Output. The line-level
                     // events send Input instead.
-                    int input = pwr.Output;
+                    int input = pp.Output;
 
                     await Clients.Others.SendAsync("PhantomPowerChanged", micid, input, state);
 
