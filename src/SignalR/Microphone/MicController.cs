@@ -34,11 +34,11 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                     int output = pp.Output;
                     // FirstOrDefault returns null when no microphone maps to this phantom power;
                     // the event then carries no mic id.
-                    var micId = ProgramHelpers.Program.MicrophoneConfigs.Values.FirstOrDefault(x => x.PhantomPowerId == pp.Id);
+                    var mic = ProgramHelpers.Program.MicrophoneConfigs.Values.FirstOrDefault(x => x.PhantomPowerId == pp.Id);
 
                     // The event carries the requested value, not the read-back state. Other
                     // clients can therefore be told a state the device did not reach.
-                    await Clients.Others.SendAsync("PhantomPowerChanged", micId?.MicId, output, value);
+                    await Clients.Others.SendAsync("PhantomPowerChanged", mic?.MicId, output, value);
 
                     return new CwsResponse
                     {
@@ -143,15 +143,15 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                 // The indexer throws KeyNotFoundException for an unknown micid. The catch below
                 // turns that into the error response.
                 var map = ProgramHelpers.Program.MicrophoneConfigs[micid];
-                var pp = ProgramHelpers.Program.GetInputToggle(map.LineLevelId);
+                var toggle = ProgramHelpers.Program.GetInputToggle(map.LineLevelId);
                 // State is written before the status is read back, so cmdStatus reflects the
                 // device after the write.
-                await pp.SetToggleState(pp.Input, state);
+                await toggle.SetToggleState(toggle.Input, state);
                 status = "Success";
 
                 {
-                    bool cmdStatus = pp.GetToggleStatus(pp.Input);
-                    int input = pp.Input;
+                    bool cmdStatus = toggle.GetToggleStatus(toggle.Input);
+                    int input = toggle.Input;
                     
                     // Unlike SetLineLevelLineId, the event uses the micid passed in. This means no
                     // reverse lookup can fail here.
@@ -191,9 +191,9 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                     bool cmdStatus = pp.GetPhantomPower();
                     // For phantom power the channel number comes from Output. The line-level
                     // events send Input instead.
-                    int input = pp.Output;
+                    int output = pp.Output;
 
-                    await Clients.Others.SendAsync("PhantomPowerChanged", micid, input, state);
+                    await Clients.Others.SendAsync("PhantomPowerChanged", micid, output, state);
 
                     return new CwsResponse
                     {
@@ -216,8 +216,8 @@ namespace Renravio.Core.Sub.SignalR.Microphone
 
             try
             {
-                var pp = ProgramHelpers.Program.GetInputToggle(id);
-                bool value = pp.GetToggleStatus(pp.Input);
+                var toggle = ProgramHelpers.Program.GetInputToggle(id);
+                bool value = toggle.GetToggleStatus(toggle.Input);
                 status = "Success";
 
                 return new CwsResponse
@@ -247,15 +247,15 @@ namespace Renravio.Core.Sub.SignalR.Microphone
                 status = "Success";
 
                 {
-                    var pwr = ProgramHelpers.Program.GetInputToggle(id);
-                    await pwr.SetToggleState(pwr.Input, value);
-                    int output = pwr.Input;
+                    var toggle = ProgramHelpers.Program.GetInputToggle(id);
+                    await toggle.SetToggleState(toggle.Input, value);
+                    int input = toggle.Input;
                     // As in SetPhantomPowerId, a toggle no microphone names sends no mic id.
-                    var micId = ProgramHelpers.Program.MicrophoneConfigs.Values.FirstOrDefault(x => x.LineLevelId == pwr.Id);
+                    var mic = ProgramHelpers.Program.MicrophoneConfigs.Values.FirstOrDefault(x => x.LineLevelId == toggle.Id);
 
-                    await Clients.Others.SendAsync("LineLevelChanged", micId?.MicId, output, value);
+                    await Clients.Others.SendAsync("LineLevelChanged", mic?.MicId, input, value);
 
-                    bool cmdStatus = pwr.GetToggleStatus(pwr.Input);
+                    bool cmdStatus = toggle.GetToggleStatus(toggle.Input);
 
                     return new CwsResponse
                     {
@@ -350,8 +350,8 @@ namespace Renravio.Core.Sub.SignalR.Microphone
             try
             {
                 var map = ProgramHelpers.Program.MicrophoneConfigs[micid];
-                var pp = ProgramHelpers.Program.GetInputToggle(map.LineLevelId);
-                bool value = pp.GetToggleStatus(pp.Input);
+                var toggle = ProgramHelpers.Program.GetInputToggle(map.LineLevelId);
+                bool value = toggle.GetToggleStatus(toggle.Input);
                 status = "Success";
 
                 return new CwsResponse
