@@ -45,7 +45,7 @@ public sealed class ClientMetadataHubFilter : IHubFilter
     /// differently typed item pushes nothing.
     /// </summary>
     private static IDisposable PushClientMeta(HubCallerContext ctx)
-        => ctx.Items["__client_metadata"] is Dictionary<string, string> { Count: > 0 } bag
+        => ctx.Items[HubWithMetrics.MetadataKey] is Dictionary<string, string> { Count: > 0 } bag
             ? LogContext.PushProperty(LogProperty, bag, destructureObjects: true)
             : NullDisposable.Instance;
 
