@@ -23,9 +23,9 @@ public class AudioShow : HubWithMetrics
     {
         try
         {
-            var zone = ProgramHelpers.Program.AudioShows[id];
-            var status = await zone.SetPlayingFile(filename[0]);
-            var playstate = await zone.Play();
+            var show = ProgramHelpers.Program.AudioShows[id];
+            var status = await show.SetPlayingFile(filename[0]);
+            var playstate = await show.Play();
 
             return new CwsResponse
             {
@@ -46,8 +46,8 @@ public class AudioShow : HubWithMetrics
     {
         try
         {
-            var zone = ProgramHelpers.Program.AudioShows[id];
-            var status = await zone.Stop();
+            var show = ProgramHelpers.Program.AudioShows[id];
+            var status = await show.Stop();
             return new CwsResponse
             {
                 Status = "Success",
