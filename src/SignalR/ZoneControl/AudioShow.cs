@@ -70,7 +70,7 @@ public class AudioShow : HubWithMetrics
             var shows = new System.Collections.Generic.List<Models.ShowData>();
             foreach (var show in ProgramHelpers.Program.AudioShows)
             {
-                shows.Add(await GetShowId(show.Key));
+                shows.Add(await GetShowData(show.Key));
             }
 
             return new CwsResponse()
@@ -92,7 +92,7 @@ public class AudioShow : HubWithMetrics
     {
         try
         {
-            var zone = await GetShowId(id);
+            var zone = await GetShowData(id);
             return new CwsResponse
             {
                 Status = "Success",            
@@ -108,7 +108,7 @@ public class AudioShow : HubWithMetrics
         }
     }
 
-    private async Task<Models.ShowData> GetShowId(string id)
+    private async Task<Models.ShowData> GetShowData(string id)
     {
         var show = ProgramHelpers.Program.AudioShows[id];
         var showData = new Models.ShowData
