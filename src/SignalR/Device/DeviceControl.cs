@@ -330,12 +330,11 @@ namespace Renravio.Core.Sub.SignalR.Device
                 // Failure with an empty message list. A null id makes a dictionary lookup throw,
                 // which the catch below reports.
                 bool success = ProgramHelpers.Program.Doorbells.TryGetValue(id, out IDoorbell doorbell);
-                var result = new CwsResponse
+                return new CwsResponse
                 {
                     Status = success ? "Success" : "Failure",
                     Message = success ? new List<object> { doorbell.EntrySystemId } : new List<object> { }
                 };
-                return result;
             }
             catch (Exception e)
             {

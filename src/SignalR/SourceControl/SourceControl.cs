@@ -42,13 +42,12 @@ public class SourceControl : GenericControlHub<ISourceControlService>
     /// </summary>
     public async Task<CwsResponse> RequestReboot(string sourceId)
     {
-        var result = await ExecuteCommand(
+        return await ExecuteCommand(
              service => service.RequestReboot((SourceId)sourceId),
              methodName: nameof(RequestReboot),
              errorMessageType: ErrorMessageType.SourceControl,
              sourceId
          );
-        return result;
     }
 
     /// <summary>

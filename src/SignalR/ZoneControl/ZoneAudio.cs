@@ -101,11 +101,9 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
 
         public async Task<CwsResponse> GetZoneSettings(string zoneId)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.GetZoneSettings((ZoneId)zoneId),
                 nameof(GetZoneSettings), ErrorMessageType.Audio, zoneId);
-
-            return result;
         }
 
         public async Task<CwsResponse> SetZoneSettings(string zoneId, ZoneSettings settings)
@@ -161,10 +159,9 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
 
         public async Task<CwsResponse> GetVolume(string zoneid)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.GetVolume((ZoneId)zoneid),
                 nameof(GetVolume), ErrorMessageType.Audio, zoneid);
-            return result;
         }
 
         public async Task<Dictionary<string, CwsResponse>> GetVolumeDict(IEnumerable<string> zones)
@@ -207,10 +204,9 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
         }
         public async Task<CwsResponse> GetMute(string zoneid)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.GetMute((ZoneId)zoneid),
                 nameof(GetMute), ErrorMessageType.Audio, zoneid);
-            return result;
         }
 
         public async Task<Dictionary<string, CwsResponse>> GetMuteDict(IEnumerable<string> zones)
@@ -232,17 +228,15 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
 
         public async Task<CwsResponse> TriggerPreset(string zoneid, string presetid, int number)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.TriggerPreset((ZoneId)zoneid, presetid, number),
                 nameof(TriggerPreset), ErrorMessageType.Audio, zoneid);
-            return result;
         }
         public async Task<CwsResponse> SavePreset(string zoneid, string presetid, int number)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.SavePreset((ZoneId)zoneid, presetid, number),
                 nameof(SavePreset), ErrorMessageType.Audio, zoneid);
-            return result;
         }
 
         public async Task<CwsResponse> SetAudioRoute(string zoneid, string sourceid)
@@ -304,52 +298,45 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
 
         public async Task<CwsResponse> GetAudioFades()
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.GetAudioFades(),
                 nameof(GetAudioFades), ErrorMessageType.Audio, "");
-            return result;
         }
         public async Task<CwsResponse> GetAudioFadeStatus(string id)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.GetAudioFadeStatus((ZoneId)id),
                 nameof(GetAudioFadeStatus), ErrorMessageType.Audio, id);
-            return result;
         }
         public async Task<CwsResponse> GetAudioFade(string id)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.GetAudioFade((ZoneId)id),
                 nameof(GetAudioFade), ErrorMessageType.Audio, id);
-            return result;
         }
         public async Task<CwsResponse> CancelAudioFade(string zoneid)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.CancelAudioFade((ZoneId)zoneid),
                 nameof(CancelAudioFade), ErrorMessageType.Audio, zoneid);
-            return result;
         }
         public async Task<CwsResponse> SetVolumeDn(string zoneid, bool state)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => Task.FromResult(service.SetVolumeDn((ZoneId)zoneid, state)),
                 nameof(SetVolumeDn), ErrorMessageType.Audio, zoneid);
-            return result;
         }
         public async Task<CwsResponse> SetVolumeUp(string zoneid, bool state)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => Task.FromResult(service.SetVolumeUp((ZoneId)zoneid, state)),
                 nameof(SetVolumeUp), ErrorMessageType.Audio, zoneid);
-            return result;
         }
         public async Task<CwsResponse> GetAvailableSources(string zoneid)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => Task.FromResult(service.GetAvailableSources((ZoneId)zoneid)),
                 nameof(GetAvailableSources), ErrorMessageType.Audio, zoneid);
-            return result;
         }
 
         public async Task<Dictionary<string, CwsResponse>> GetAvailableSourcesDict(IEnumerable<string> zones)
@@ -371,10 +358,9 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
         }
         public async Task<CwsResponse> GetAudioRoute(string zoneid)
         {
-            var result = await ExecuteCommand(
+            return await ExecuteCommand(
                 service => service.GetAudioRoute((ZoneId)zoneid),
                 nameof(GetAudioRoute), ErrorMessageType.Audio, zoneid);
-            return result;
         }
 
         public async Task<Dictionary<string, CwsResponse>> GetAudioRouteDict(IEnumerable<string> zones)
