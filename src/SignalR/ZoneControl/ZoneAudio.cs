@@ -192,8 +192,7 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
 
             if (result.Status == "Success" && result.Message.Count > 0)
             {
-                var data = result.Message[0];
-                dynamic muteData = data;
+                dynamic muteData = result.Message[0];
                 // A missing MuteState property or a non-bool value throws after the mute has
                 // already been applied.
                 bool muteState = muteData.MuteState;
@@ -248,8 +247,7 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
             // entries is returned without any broadcast.
             if (result.Status == "Success" && result.Message.Count > 1)
             {
-                var broadcastData = result.Message[1];
-                dynamic rData = broadcastData;
+                dynamic rData = result.Message[1];
                 string routerOutput = rData.RouterOutput;
                 string routeState = rData.RouteState;
                 bool isStereo = rData.IsStereo;
@@ -280,8 +278,7 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
                 nameof(SetAudioRouteOff), ErrorMessageType.Audio, zoneid);
             if (result.Status == "Success" && result.Message.Count > 1)
             {
-                var broadcastData = result.Message[1];
-                dynamic rData = broadcastData;
+                dynamic rData = result.Message[1];
                 string routerOutput = rData.RouterOutput;
 
                 // An empty or null RouterOutput means there is no output to clear, so no
