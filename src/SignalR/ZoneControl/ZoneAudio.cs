@@ -247,10 +247,10 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
             // entries is returned without any broadcast.
             if (result.Status == "Success" && result.Message.Count > 1)
             {
-                dynamic rData = result.Message[1];
-                string routerOutput = rData.RouterOutput;
-                string routeState = rData.RouteState;
-                bool isStereo = rData.IsStereo;
+                dynamic routeData = result.Message[1];
+                string routerOutput = routeData.RouterOutput;
+                string routeState = routeData.RouteState;
+                bool isStereo = routeData.IsStereo;
 
                 // Ping other subordinate clients so they can proactively synchronize their UI
                 var zone = Helpers.ProgramHelpers.Program.Zones[zoneid];
@@ -278,8 +278,8 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
                 nameof(SetAudioRouteOff), ErrorMessageType.Audio, zoneid);
             if (result.Status == "Success" && result.Message.Count > 1)
             {
-                dynamic rData = result.Message[1];
-                string routerOutput = rData.RouterOutput;
+                dynamic routeData = result.Message[1];
+                string routerOutput = routeData.RouterOutput;
 
                 // An empty or null RouterOutput means there is no output to clear, so no
                 // RouterChanged is sent even though the call succeeded.
