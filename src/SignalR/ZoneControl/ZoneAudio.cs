@@ -258,9 +258,9 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
                 // with the same routeState, instead of the single RouterOutput from the reply.
                 if (isStereo)
                 {
-                    foreach (var rtr in zone.AudioRouter.Values)
+                    foreach (var router in zone.AudioRouter.Values)
                     {
-                        await Clients.Others.SendAsync("RouterChanged", zoneid, rtr.Output, routeState);
+                        await Clients.Others.SendAsync("RouterChanged", zoneid, router.Output, routeState);
                     }
                 }
                 else

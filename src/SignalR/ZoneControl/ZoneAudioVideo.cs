@@ -705,8 +705,8 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
                 // announced.
                 if (source.Stereo.HasValue && source.Stereo.Value)
                 {
-                    foreach (var rtr in zone.AudioRouter.Values)
-                        await Clients.Others.SendAsync("RouterChanged", zoneid, rtr.Output, await zone.GetARoute());
+                    foreach (var router in zone.AudioRouter.Values)
+                        await Clients.Others.SendAsync("RouterChanged", zoneid, router.Output, await zone.GetARoute());
                 }
                 else
                 {
