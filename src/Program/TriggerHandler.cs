@@ -303,21 +303,21 @@ public class TriggerHandler
                 break;
 
             case LightingPresetStopTrigger:
-                var znSt = action.Parameters[0];
-                var pScSt = Convert.ToInt32(action.Parameters[1]);
+                var stopAreaId = action.Parameters[0];
+                var stopPreset = Convert.ToInt32(action.Parameters[1]);
 
                 // A missing area uses return, which leaves ProcessTriggerAction only for this
                 // action. The loop in TriggerScheduleEvent then moves on to the next action.
-                if (!Program.LightsAndShades.TryGetValue(znSt, out var lightingAreaSt))
+                if (!Program.LightsAndShades.TryGetValue(stopAreaId, out var stopArea))
                 {
-                    _logger.Warning("Zone {Zone} not found in the program, ignoring", znSt);
+                    _logger.Warning("Zone {Zone} not found in the program, ignoring", stopAreaId);
                     return;
                 }
 
-                lightingAreaSt.ResetAreaPreset(pScSt);
+                stopArea.ResetAreaPreset(stopPreset);
 
                 _logger.Debug("[Scheduled Event] Lighting Preset {preset} successfully recalled for area {area}",
-                    pScSt, znSt);
+                    stopPreset, stopAreaId);
                 break;
 
             case LightingLevelTrigger:
