@@ -538,17 +538,17 @@ public class TriggerHandler
 
             case ShadingPositionTrigger:
             {
-                var areaIdSp = action.Parameters[0];
-                var positionSp = Convert.ToInt32(action.Parameters[1]);
-                if (!Program.LightsAndShades.TryGetValue(areaIdSp, out var shading))
+                var areaId = action.Parameters[0];
+                var position = Convert.ToInt32(action.Parameters[1]);
+                if (!Program.LightsAndShades.TryGetValue(areaId, out var shading))
                 {
-                    _logger.Warning("Zone {ZoneId} not found in the program, ignoring", areaIdSp);
+                    _logger.Warning("Zone {ZoneId} not found in the program, ignoring", areaId);
                     return;
                 }
 
-                shading.SetAreaPosition(positionSp);
+                shading.SetAreaPosition(position);
 
-                _logger.Debug("[Scheduled Event] Shading Position {Position} successfully recalled for area {Area}", positionSp, areaIdSp);
+                _logger.Debug("[Scheduled Event] Shading Position {Position} successfully recalled for area {Area}", position, areaId);
             }
                 break;
 
