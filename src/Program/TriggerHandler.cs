@@ -792,19 +792,19 @@ public class TriggerHandler
 
                 // Plays the first audio show whose name contains "doorbell", ignoring case. If
                 // none exists, nothing happens.
-                var doorbellBo = _program.AudioShows.Values.FirstOrDefault(x =>
+                var doorbellShow = _program.AudioShows.Values.FirstOrDefault(x =>
                     x.Name.IndexOf("doorbell", StringComparison.OrdinalIgnoreCase) >= 0);
 
-                await (doorbellBo?.Play() ?? Task.CompletedTask);
+                await (doorbellShow?.Play() ?? Task.CompletedTask);
                 break;
             
             case FirstLookTrigger:
 
                 // Plays the first audio show whose name contains "first entry", ignoring case.
-                var doorbellFe = _program.AudioShows.Values.FirstOrDefault(x =>
+                var firstLookShow = _program.AudioShows.Values.FirstOrDefault(x =>
                     x.Name.Contains("first entry", StringComparison.OrdinalIgnoreCase));
 
-                await (doorbellFe?.Play() ?? Task.CompletedTask);
+                await (firstLookShow?.Play() ?? Task.CompletedTask);
                 break;
 
             case SourceControlTrigger:
