@@ -1068,11 +1068,11 @@ public class TriggerHandler
             {
                 // These delay actions read the feature id from the second parameter; the first is
                 // the area id. They turn the feature off rather than waiting.
-                var areaId = action.Parameters[1];
+                var id = action.Parameters[1];
 
-                if (!Program.FireFeatures.TryGetValue(areaId, out var fireFeature))
+                if (!Program.FireFeatures.TryGetValue(id, out var fireFeature))
                 {
-                    _logger.Warning("FireFeature {Id} not found in the program, ignoring", areaId);
+                    _logger.Warning("FireFeature {Id} not found in the program, ignoring", id);
                     return;
                 }
 
@@ -1081,11 +1081,11 @@ public class TriggerHandler
             }
             case AirFlowSystemDelayTrigger:
             {
-                var areaId = action.Parameters[1];
+                var id = action.Parameters[1];
 
-                if (!Program.AirFlowSystems.TryGetValue(areaId, out var airFlowSystem))
+                if (!Program.AirFlowSystems.TryGetValue(id, out var airFlowSystem))
                 {
-                    _logger.Warning("AirFlowSystem {Id} not found in the program, ignoring", areaId);
+                    _logger.Warning("AirFlowSystem {Id} not found in the program, ignoring", id);
                     return;
                 }
 
@@ -1094,11 +1094,11 @@ public class TriggerHandler
             }
             case WaterFeatureDelayTrigger:
             {
-                var areaId = action.Parameters[1];
+                var id = action.Parameters[1];
 
-                if (!Program.WaterFeatures.TryGetValue(areaId, out var waterFeature))
+                if (!Program.WaterFeatures.TryGetValue(id, out var waterFeature))
                 {
-                    _logger.Warning("WaterFeature {Id} not found in the program, ignoring", areaId);
+                    _logger.Warning("WaterFeature {Id} not found in the program, ignoring", id);
                     return;
                 }
 
@@ -1107,11 +1107,11 @@ public class TriggerHandler
             }
             case EntrySystemDelayTrigger:
             {
-                var areaId = action.Parameters[1];
+                var id = action.Parameters[1];
 
-                if (!Program.EntrySystems.TryGetValue(areaId, out var entrySystem))
+                if (!Program.EntrySystems.TryGetValue(id, out var entrySystem))
                 {
-                    _logger.Warning("EntrySystem {Id} not found in the program, ignoring", areaId);
+                    _logger.Warning("EntrySystem {Id} not found in the program, ignoring", id);
                     return;
                 }
 
