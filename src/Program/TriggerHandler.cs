@@ -1752,22 +1752,22 @@ public class TriggerHandler
     /// <summary>
     /// Set values based on the trigger id also containing either 'ON' or 'OFF' within it
     /// </summary>
-    /// <param name="triggers"></param>
+    /// <param name="trigger"></param>
     /// <param name="dictionary"></param>
-    private DynamicScheduleSettings GetDynSettingsViaKeyName(ScheduleObject triggers, Dictionary<string,DynamicScheduleSettings> dictionary)
+    private DynamicScheduleSettings GetDynSettingsViaKeyName(ScheduleObject trigger, Dictionary<string,DynamicScheduleSettings> dictionary)
     {
         var key = string.Empty;
         
-        if (triggers.Id.Contains("on"))
+        if (trigger.Id.Contains("on"))
         {
             key = "on";
 
         }
-        else if (triggers.Id.Contains("off"))
+        else if (trigger.Id.Contains("off"))
         {
             key = "off";
         }
-        else if(triggers.Id.Contains("firstlook"))
+        else if(trigger.Id.Contains("firstlook"))
         {
             key = "firstlook";
         }else
