@@ -31,8 +31,8 @@ public partial class SystemProgram
     /// Runs the event's actions in order through the program's one TriggerHandler; a disabled
     /// event only when overridden. Due events come here from the scheduler, not overridden.
     /// </summary>
-    public Task TriggerScheduleEvent(ScheduleObject obj, bool overrideEnabled = false)
-        => _triggerHandler.TriggerScheduleEvent(obj, overrideEnabled);
+    public Task TriggerScheduleEvent(ScheduleObject trigger, bool overrideEnabled = false)
+        => _triggerHandler.TriggerScheduleEvent(trigger, overrideEnabled);
 
     /// <summary>
     /// Fades a lighting load to a level. Parameters: load id, level (percent; the load's own units
