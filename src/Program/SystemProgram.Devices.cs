@@ -20,16 +20,16 @@ public partial class SystemProgram
 
     private void BuildDevices(VirtualRgpConfigModel config)
     {
-        BuildPart(config.FireFeatures, f => f.Id, f => (IFireFeature)f, FireFeatures,
+        BuildPart(config.FireFeatures, f => f.Id, f => f, FireFeatures,
             _initialization.ReportFireFeatureFailure, _initialization.MarkFireFeaturesSystemCompleted);
-        BuildPart(config.WaterFeatures, f => f.Id, f => (IWaterFeature)f, WaterFeatures,
+        BuildPart(config.WaterFeatures, f => f.Id, f => f, WaterFeatures,
             _initialization.ReportWaterFeatureFailure, _initialization.MarkWaterFeaturesSystemCompleted);
-        BuildPart(config.AirFlowSystems, a => a.Id, a => (IAirFlowSystem)a, AirFlowSystems,
+        BuildPart(config.AirFlowSystems, a => a.Id, a => a, AirFlowSystems,
             _initialization.ReportAirFlowSystemFailure, _initialization.MarkAirFlowSystemsCompleted);
-        BuildPart(config.EntrySystems, e => e.Id, e => (IEntrySystem)e, EntrySystems,
+        BuildPart(config.EntrySystems, e => e.Id, e => e, EntrySystems,
             _initialization.ReportEntrySystemFailure, _initialization.MarkEntrySystemsCompleted);
         var state = _initialization.GetState();
-        BuildPart(config.Doorbells, d => d.Id, d => (IDoorbell)d, Doorbells,
+        BuildPart(config.Doorbells, d => d.Id, d => d, Doorbells,
             (id, reason) => state.DoorbellBuildFailureReasons[id] = reason, success => state.DoorbellBuildCompleted = success);
         var devices = FireFeatures.Values.Cast<IDevice>().Concat(WaterFeatures.Values)
             .Concat(AirFlowSystems.Values).Concat(EntrySystems.Values);
