@@ -1564,7 +1564,7 @@ public class TriggerHandler
                 HandleRevertAfter(revertAfterId, new RevertAfterStoreObject
                 {
                     Id = revertAfterId,
-                    Action = new ActionsObject{Type = VideoSourceTrigger,Parameters = [displayId,currentDisplayRoute.ToString()]}
+                    Action = new ActionsObject{Type = VideoSourceTrigger,Parameters = [displayId,currentDisplayRoute]}
                 });
 
                 display.SetRoute(action.Parameters[1]);
