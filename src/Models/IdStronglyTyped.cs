@@ -73,7 +73,7 @@ public readonly struct StronglyTypedGuidId<TSelf> : IStronglyTypedId, IEquatable
     private bool PrintMembers(System.Text.StringBuilder builder)
     {
         builder.Append("Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(", IsValid = ");
         builder.Append(IsValid.ToString());
         return true;

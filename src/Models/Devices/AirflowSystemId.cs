@@ -38,7 +38,7 @@ public readonly struct AirflowSystemId : IEquatable<AirflowSystemId>
     private bool PrintMembers(StringBuilder builder)
     {
         builder.Append(@"Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(@", ");
         builder.Append(@"IsValid = ");
         builder.Append(IsValid);

@@ -39,7 +39,7 @@ public readonly struct ShadePresetId : IEquatable<ShadePresetId>
     private bool PrintMembers(StringBuilder builder)
     {
         builder.Append(@"Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(@", ");
         builder.Append(@"IsValid = ");
         builder.Append(IsValid);

@@ -65,7 +65,7 @@ public readonly struct RelayId : IEquatable<RelayId>
     private bool PrintMembers(System.Text.StringBuilder builder)
     {
         builder.Append("Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(", IsValid = ");
         builder.Append(IsValid.ToString());
         return true;

@@ -65,7 +65,7 @@ public readonly struct ShadeId : IEquatable<ShadeId>
     private bool PrintMembers(System.Text.StringBuilder builder)
     {
         builder.Append("Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(", IsValid = ");
         builder.Append(IsValid.ToString());
         return true;
@@ -159,7 +159,7 @@ public readonly struct ShadeLoadId : IEquatable<ShadeLoadId>
     private bool PrintMembers(System.Text.StringBuilder builder)
     {
         builder.Append("Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(", IsValid = ");
         builder.Append(IsValid.ToString());
         return true;

@@ -70,7 +70,7 @@ public readonly struct SourceId : IEquatable<SourceId>
     private bool PrintMembers(System.Text.StringBuilder builder)
     {
         builder.Append("Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(", IsValid = ");
         builder.Append(IsValid.ToString());
         return true;

@@ -71,7 +71,7 @@ public readonly struct MixerId : IEquatable<MixerId>
     private bool PrintMembers(System.Text.StringBuilder builder)
     {
         builder.Append("Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(", IsValid = ");
         builder.Append(IsValid.ToString());
         return true;
@@ -167,7 +167,7 @@ public readonly struct RoomCombineId : IEquatable<RoomCombineId>
     private bool PrintMembers(System.Text.StringBuilder builder)
     {
         builder.Append("Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(", IsValid = ");
         builder.Append(IsValid.ToString());
         return true;
@@ -264,7 +264,7 @@ public readonly struct ZoneId : IEquatable<ZoneId>
     private bool PrintMembers(System.Text.StringBuilder builder)
     {
         builder.Append("Value = ");
-        builder.Append((object?)Value);
+        builder.Append(Value);
         builder.Append(", IsValid = ");
         builder.Append(IsValid.ToString());
         return true;
