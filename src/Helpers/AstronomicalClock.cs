@@ -63,9 +63,7 @@ public class AstronomicalClock
 		var solarTimes = new SolarTimes(date, _latitude, _longitude);
 		// The solar time goes through ToUniversalTime first, because ConvertTimeFromUtc expects a
 		// UTC value before it shifts it into the site's zone.
-		var localDawn = TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DawnAstronomical.ToUniversalTime(), _timezone);
-
-		return localDawn;
+		return TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DawnAstronomical.ToUniversalTime(), _timezone);
 	}
 
 	/// <summary>
@@ -76,9 +74,7 @@ public class AstronomicalClock
 	private DateTime GetAstronomicalDusk(DateTime date)
 	{
 		var solarTimes = new SolarTimes(date, _latitude, _longitude);
-		var dusk = TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DuskAstronomical.ToUniversalTime(), _timezone);
-
-		return dusk;
+		return TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DuskAstronomical.ToUniversalTime(), _timezone);
 	}
 
 	public DateTime CivilDawn => GetCivilDawn(_date);
@@ -86,9 +82,7 @@ public class AstronomicalClock
 	private DateTime GetCivilDawn(DateTime date)
 	{
 		var solarTimes = new SolarTimes(date, _latitude, _longitude);
-		var dawn = TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DawnCivil.ToUniversalTime(), _timezone);
-
-		return dawn;
+		return TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DawnCivil.ToUniversalTime(), _timezone);
 	}
 
 	public DateTime CivilDusk => GetCivilDusk(_date);
@@ -96,9 +90,7 @@ public class AstronomicalClock
 	private DateTime GetCivilDusk(DateTime date)
 	{
 		var solarTimes = new SolarTimes(date, _latitude, _longitude);
-		var dusk = TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DuskCivil.ToUniversalTime(), _timezone);
-
-		return dusk;
+		return TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DuskCivil.ToUniversalTime(), _timezone);
 	}
 
 	public DateTime NauticalDawn => GetNauticalDawn(_date);
@@ -106,9 +98,7 @@ public class AstronomicalClock
 	private DateTime GetNauticalDawn(DateTime date)
 	{
 		var solarTimes = new SolarTimes(date, _latitude, _longitude);
-		var dawn = TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DawnNautical.ToUniversalTime(), _timezone);
-
-		return dawn;
+		return TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DawnNautical.ToUniversalTime(), _timezone);
 	}
 
 	public DateTime NauticalDusk => GetNauticalDusk(_date);
@@ -116,9 +106,7 @@ public class AstronomicalClock
 	private DateTime GetNauticalDusk(DateTime date)
 	{
 		var solarTimes = new SolarTimes(date, _latitude, _longitude);
-		var dusk = TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DuskNautical.ToUniversalTime(), _timezone);
-
-		return dusk;
+		return TimeZoneInfo.ConvertTimeFromUtc(solarTimes.DuskNautical.ToUniversalTime(), _timezone);
 	}
 
 	public DateTime Sunrise => GetSunrise(_date);
@@ -126,9 +114,7 @@ public class AstronomicalClock
 	private DateTime GetSunrise(DateTime date)
 	{
 		var solarTimes = new SolarTimes(date, _latitude, _longitude);
-		var sunrise = TimeZoneInfo.ConvertTimeFromUtc(solarTimes.Sunrise.ToUniversalTime(), _timezone);
-
-		return sunrise;
+		return TimeZoneInfo.ConvertTimeFromUtc(solarTimes.Sunrise.ToUniversalTime(), _timezone);
 	}
 
 	public DateTime Sunset => GetSunset(_date);
@@ -136,8 +122,6 @@ public class AstronomicalClock
 	private DateTime GetSunset(DateTime date)
 	{
 		var solarTimes = new SolarTimes(date, _latitude, _longitude);
-		var sunset = TimeZoneInfo.ConvertTimeFromUtc(solarTimes.Sunset.ToUniversalTime(), _timezone);
-
-		return sunset;
+		return TimeZoneInfo.ConvertTimeFromUtc(solarTimes.Sunset.ToUniversalTime(), _timezone);
 	}
 }
