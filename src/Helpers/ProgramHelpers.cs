@@ -116,7 +116,7 @@ public static class ProgramHelpers
     public static bool RelayCompleted { get; set; }
     public static Dictionary<string, string> RelayFailureReasons { get; } = new();
     public static bool SensorCompleted { get; set; }
-    public static Dictionary<string, string> SensorFailurReasons { get; } = new();
+    public static Dictionary<string, string> SensorFailureReasons { get; } = new();
     public static bool MixerMapCompleted { get; set; }
     public static Dictionary<string, string> MixerMapsFailureReasons { get; } = new();
     public static bool VideoWallsCompleted { get; set; }

@@ -44,7 +44,7 @@ namespace Renravio.Core.Sub.Services
         public Dictionary<string, string> RelayFailureReasons => ProgramHelpers.RelayFailureReasons;
 
         public bool SensorCompleted { get => ProgramHelpers.SensorCompleted; set => ProgramHelpers.SensorCompleted = value; }
-        public Dictionary<string, string> SensorFailureReasons => ProgramHelpers.SensorFailurReasons;
+        public Dictionary<string, string> SensorFailureReasons => ProgramHelpers.SensorFailureReasons;
 
         public bool MixerMapCompleted { get => ProgramHelpers.MixerMapCompleted; set => ProgramHelpers.MixerMapCompleted = value; }
         public Dictionary<string, string> MixerMapsFailureReasons => ProgramHelpers.MixerMapsFailureReasons;
