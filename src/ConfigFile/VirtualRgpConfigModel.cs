@@ -37,7 +37,7 @@ public class ZoneConfig
     [JsonProperty("AudioControls")]
     public List<AudioControl> AudioControls { get; set; }
     [JsonProperty("AvailableAudioSources")]
-    public List<AudioZoneSourceConfig> AvailabileAudioSources { get; set; }
+    public List<AudioZoneSourceConfig> AvailableAudioSources { get; set; }
     [JsonProperty("Id")]
     public string Id { get; set; }
     [JsonProperty("Name")]

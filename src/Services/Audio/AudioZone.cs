@@ -37,7 +37,7 @@ public partial class AudioZone
         Bass = Option("Bass", 0);
         Treble = Option("Treble", 0);
         _level = new RampedLevel(Math.Clamp(StartupVolumeLevel, 0, 100));
-        AvailableSources = config.AvailabileAudioSources ?? new();
+        AvailableSources = config.AvailableAudioSources ?? new();
         Followers = config.Follows ?? new();
         AudioRouter = (config.AudioControls ?? new())
             .Where(c => c.Type == nameof(QscControlTypes.Router))
