@@ -31,9 +31,9 @@ namespace Renravio.Core.Sub.Interfaces
         /// <summary>
         /// Takes one layer id; the Dict form below takes several.
         /// </summary>
-        public Task<ServiceResult> GetVideoWallLayer(WallId wallid, string layerids);
+        public Task<ServiceResult> GetVideoWallLayer(WallId wallid, string layerId);
         public Task<ServiceResult> GetVideoWallLayerDict(WallId wallid, IEnumerable<string> layerids);
-        public Task<ServiceResult> GetVideoWallPreviewLayer(WallId wallid, string layerids);
+        public Task<ServiceResult> GetVideoWallPreviewLayer(WallId wallid, string layerId);
         public Task<ServiceResult> GetVideoWallPreviewLayerDict(WallId wallid, IEnumerable<string> layerids);
         /// <summary>
         /// Writes the preview layer; SetVideoWallProgramLayer writes the live one.

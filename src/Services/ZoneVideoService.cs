@@ -219,11 +219,11 @@ public class ZoneVideoService : IZoneVideoService
     /// <summary>
     /// Single-layer form of the layer query. It returns only the first entry of the layer map.
     /// </summary>
-    public Task<ServiceResult> GetVideoWallLayer(WallId wallid, string layerids)
+    public Task<ServiceResult> GetVideoWallLayer(WallId wallid, string layerId)
     {
         try
         {
-            var layers = new List<string> { layerids };
+            var layers = new List<string> { layerId };
             var layerObject = GetVideoWallLayerLogic(false, wallid, layers);
 
             // First() throws when the map is empty, for example when the only layer id was the
@@ -233,7 +233,7 @@ public class ZoneVideoService : IZoneVideoService
         }
         catch (Exception ex)
         {
-            _logger.Error(ex, "Error in GetVideoWallLayer {WallId}, {LayerIds}", wallid, layerids);
+            _logger.Error(ex, "Error in GetVideoWallLayer {WallId}, {LayerIds}", wallid, layerId);
             var errorMessageContainer = ProgramHelpers.CreateErrorMessage(ErrorMessageType.VideoWall, "GetVideoWallLayer", ex, wallid: wallid);
             _logger.Error(ex, errorMessageContainer.LogMessage);
             return Task.FromResult(ServiceResult.Failure(errorMessageContainer.FrontEndResponse));
@@ -265,11 +265,11 @@ public class ZoneVideoService : IZoneVideoService
     /// <summary>
     /// Preview counterpart of GetVideoWallLayer, with the same empty-map behaviour on First().
     /// </summary>
-    public Task<ServiceResult> GetVideoWallPreviewLayer(WallId wallid, string layerids)
+    public Task<ServiceResult> GetVideoWallPreviewLayer(WallId wallid, string layerId)
     {
         try
         {
-            var layers = new List<string> { layerids };
+            var layers = new List<string> { layerId };
             var layerObject = GetVideoWallLayerLogic(true, wallid, layers);
 
             var result = new { active_source = layerObject.First().Value };

@@ -166,12 +166,12 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
         /// Gets the layer setup for a given layer id on a particular wall
         /// </summary>
         /// <param name="wallid"></param>
-        /// <param name="layerids"></param>
-        public Task<CwsResponse> GetVideoWallLayer(string wallid, string layerids)
+        /// <param name="layerId"></param>
+        public Task<CwsResponse> GetVideoWallLayer(string wallid, string layerId)
         {
             // Only the wall id goes into the error context, not the layer ids.
             return this.ExecuteCommand(
-                async (service) => await service.GetVideoWallLayer(wallid, layerids),
+                async (service) => await service.GetVideoWallLayer(wallid, layerId),
                 nameof(GetVideoWallLayer),
                 ErrorMessageType.VideoWall,
                 wallid
@@ -198,11 +198,11 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
         /// Gets the preview layer setup for a given layer id on a particular wall
         /// </summary>
         /// <param name="wallid"></param>
-        /// <param name="layerids"></param>
-        public Task<CwsResponse> GetVideoWallPreviewLayer(string wallid, string layerids)
+        /// <param name="layerId"></param>
+        public Task<CwsResponse> GetVideoWallPreviewLayer(string wallid, string layerId)
         {
             return this.ExecuteCommand(
-                async (service) => await service.GetVideoWallPreviewLayer(wallid, layerids),
+                async (service) => await service.GetVideoWallPreviewLayer(wallid, layerId),
                 nameof(GetVideoWallPreviewLayer),
                 ErrorMessageType.VideoWall,
                 wallid
