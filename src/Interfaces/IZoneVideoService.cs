@@ -98,6 +98,6 @@ namespace Renravio.Core.Sub.Interfaces
         /// <summary>
         /// Despite the parameter name, takes display ids and returns results keyed by string.
         /// </summary>
-        public Dictionary<string, CwsResponse> GetAvailableSourcesDict(IEnumerable<DisplayId> zones);
+        public Dictionary<string, CwsResponse> GetAvailableSourcesDict(IEnumerable<DisplayId> displays);
     }
 }

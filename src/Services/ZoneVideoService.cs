@@ -917,14 +917,14 @@ public class ZoneVideoService : IZoneVideoService
     /// <summary>
     /// Keyed by the display id as a string, unlike the other dictionary methods.
     /// </summary>
-    public Dictionary<string, CwsResponse> GetAvailableSourcesDict(IEnumerable<DisplayId> zones)
+    public Dictionary<string, CwsResponse> GetAvailableSourcesDict(IEnumerable<DisplayId> displays)
     {
         var dictionary = new Dictionary<string, CwsResponse>();
         // The try covers the whole loop. Any exception, including a repeated display id in Add,
         // discards the entries already built and returns an empty dictionary.
         try
         {
-            foreach (var displayid in zones)
+            foreach (var displayid in displays)
             {
                 var result = GetAvailableSources(displayid).Result;
                 if (!result.IsSuccess)

@@ -662,11 +662,10 @@ namespace Renravio.Core.Sub.SignalR.ZoneControl
             );
         }
 
-        public async Task<Dictionary<string, CwsResponse>> GetAvailableSourcesDict(IEnumerable<string> zones)
+        public async Task<Dictionary<string, CwsResponse>> GetAvailableSourcesDict(IEnumerable<string> displays)
         {
-            // The ids given here are passed to GetAvailableSources as display ids, whatever the
-            // parameter name says. Duplicates throw, and the queries run in parallel.
-            var tasks = zones.ToDictionary(zone => zone, zone => GetAvailableSources(zone));
+            // Duplicates throw, and the queries run in parallel.
+            var tasks = displays.ToDictionary(display => display, display => GetAvailableSources(display));
             await Task.WhenAll(tasks.Values);
             return tasks.ToDictionary(kvp => kvp.Key, kvp => kvp.Value.Result);
         }
